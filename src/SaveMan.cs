@@ -415,9 +415,9 @@ class CRace
 
     public string CulcRace(long seed)
     {
-        // After the offset, the value is made non-negative when it is taken modulo ttl. The table
-        // is walked cumulatively, so each race's weight sets its share of the results.
-        seed += this.ttl - 2503724110 - 1;
+        // The constant is taken modulo ttl, so the value is non-negative after the offset. The
+        // table is walked cumulatively, so each race's weight sets its share of the results.
+        seed += this.ttl - 2503724110 % this.ttl - 1;
         seed %= this.ttl;
         foreach (KeyValuePair<string, int> pair in this.race_tbl)
         {
