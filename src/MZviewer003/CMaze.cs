@@ -353,9 +353,9 @@ namespace MZviewer003
             {
                 checks = new List<System.Drawing.Point>();
                 if (e_points[i].X != 1) checks.Add(new System.Drawing.Point(e_points[i].X - 1, e_points[i].Y));
-                if (e_points[i].X != MAX_X * 2 + 1) checks.Add(new System.Drawing.Point(e_points[i].X + 1, e_points[i].Y));
+                if (e_points[i].X != MAX_X * 2 - 1) checks.Add(new System.Drawing.Point(e_points[i].X + 1, e_points[i].Y));
                 if (e_points[i].Y != 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y - 1));
-                if (e_points[i].Y != MAX_Y * 2 + 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y + 1));
+                if (e_points[i].Y != MAX_Y * 2 - 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y + 1));
                 // x is reused here as a list index. Its earlier use as a level counter is over.
                 x = (int)(mt.myNext() % (long)(checks.Count));
                 this.labyrinth[i][checks[x].Y, checks[x].X] = 2;
