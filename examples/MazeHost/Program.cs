@@ -43,6 +43,7 @@ namespace MazeHost
             maze = Add<DispMaze>("maze");
             player = Add<mvHuman>("player");
             player.transform.position = new Vector3(2, 2, 0);   //マス(0,0)
+            //ダイアログの文は、プレイヤーが開いたのと同じフレームの Update で決まる
             dialog = Add<YesNoDialog>("YesNoDialog");
             dialog.msgText = dialog.gameObject.AddComponent<Text>();
             stsWnd = Add<stsWndCtrl>("stsWnd");
