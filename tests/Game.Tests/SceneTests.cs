@@ -204,7 +204,6 @@ public class SceneTests
     public void CampClosesGoesToTownWithASaveAndQuits()
     {
         string name = "野営確認";
-        string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".wz.json");
         try
         {
             Scene s = new Scene(name);
@@ -232,7 +231,7 @@ public class SceneTests
         }
         finally
         {
-            File.Delete(path);
+            File.Delete(StatusTests.SavePath(name));
         }
     }
 

@@ -81,7 +81,7 @@ public class StatusTests
         Assert.Contains("レベル: 1 → 2\n体力: " + hp + " → " + s._hp + "\n魔力: " + mp + " → " + s._mp, text);
     }
 
-    static string SavePath(string name)
+    public static string SavePath(string name)
     {
         return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".wz.json");
     }

@@ -1,6 +1,5 @@
 extern alias viewer;
 using System;
-using System.IO;
 using System.Linq;
 using viewer::MZviewer003;
 using Xunit;
@@ -10,18 +9,8 @@ public class ViewerTests
     [Fact]
     public void StartPrintsEveryFloorOfTheSet()
     {
-        StringWriter sw = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(sw);
-        try
-        {
-            typeof(CMaze).Assembly.EntryPoint.Invoke(null, new object[] { new string[] { "11" } });
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        string[] floors = sw.ToString().Split("level ", StringSplitOptions.RemoveEmptyEntries);
+        string printed = StatusTests.Logged(() => typeof(CMaze).Assembly.EntryPoint.Invoke(null, new object[] { new string[] { "11" } }));
+        string[] floors = printed.Split("level ", StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal(new string[] { "10", "11 (cur)", "12" }, floors.Select(f => f.Split('\n')[0].TrimEnd()));
         foreach (string f in floors)
         {
