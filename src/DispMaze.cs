@@ -27,9 +27,9 @@ public class DispMaze : MonoBehaviour
     public void ResetReset()
     {
         // kbs holds one slot per odd-parity cell of the (2*MAX_Y+1) x (2*MAX_X+1) grid, which is
-        // 2*MAX_X*MAX_Y + MAX_X + MAX_Y, at most MAX_X*(MAX_Y+1)*2, so every wall Initial created
-        // is destroyed here.
-        for (int i = 0; i < (MAX_X) * (MAX_Y + 1) * 2; i++)
+        // 2*MAX_X*MAX_Y + MAX_X + MAX_Y, at most (MAX_X+1)*(MAX_Y+1)*2, so every wall Initial
+        // created is destroyed here.
+        for (int i = 0; i < (MAX_X + 1) * (MAX_Y + 1) * 2; i++)
         {
             Destroy(kbs[i]);
         }
@@ -53,7 +53,7 @@ public class DispMaze : MonoBehaviour
         //Instantiateで最初に置かれている壁が複製される
         wk_level = _level;
         //壁の数よりもオブジェクトの数を増やしておく
-        kbs = new GameObject[(MAX_X) * (MAX_Y + 1) * 2];
+        kbs = new GameObject[(MAX_X + 1) * (MAX_Y + 1) * 2];
         yks = new GameObject[MAX_Y, MAX_X];
         tjs = new GameObject[MAX_Y, MAX_X];
 

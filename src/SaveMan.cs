@@ -481,11 +481,10 @@ public static class SaveManager
             string datareadstr = sr.ReadToEnd();
             sr.Close();
             sd = JsonUtility.FromJson<CStatus>(datareadstr);
-            if (sd._floor_inf.Count == 0) return;
 
             // Rebuilds the dictionary only when every entry is 1 key plus 20 masks; any other
-            // length leaves _floor_inf_dic as JsonUtility left it.
-            if ((sd._floor_inf.Count % (20 + 1)) == 0)
+            // length, or none, leaves _floor_inf_dic as JsonUtility left it.
+            if (sd._floor_inf.Count != 0 && (sd._floor_inf.Count % (20 + 1)) == 0)
             {
                 sd._floor_inf_dic = new Dictionary<int, int[]>();
                 int ix = 0;

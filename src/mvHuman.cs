@@ -21,6 +21,7 @@ public class mvHuman : MonoBehaviour
     /// entrance.
     /// </summary>
     private int status = 0; //状態: 0-待ち, 1-移動開始, 5-初期化直後
+    private bool back = false;  //後退で移動した
 
     void Start()
     {
@@ -60,14 +61,14 @@ public class mvHuman : MonoBehaviour
                     break;
                 case 3:
                     // A gate turns the player back when their level is below the floor number. The
-                    // position is stepped back opposite to dir and the reverse animation plays, so
-                    // the view ends up on the previous square again.
+                    // position is stepped back opposite to the step just taken and the reverse
+                    // animation plays, so the view ends up on the previous square again.
                     if (stsWndCtrlScript.sts._lv< mkMazeScript.level)
                     {
                         YesNoDialogScript.mode = 2; //ゲート- リベンジ
                         mkMazeScript.dlg.SetActive(true);
                         coroutineBool = true;
-                        switch (dir)
+                        switch ((dir + (back ? 2 : 0)) % 4)
                         {
                             case 0:
                                 py -= 1;
@@ -82,7 +83,7 @@ public class mvHuman : MonoBehaviour
                                 px -= 1;
                                 break;
                         }
-                        StartCoroutine("MoveBack");
+                        StartCoroutine(back ? "MoveForward" : "MoveBack");
                     }
                     else
                     {
@@ -108,6 +109,7 @@ public class mvHuman : MonoBehaviour
                     break;
             }
             status = 0;
+            back = false;
         }
 
         // Rで右回転
@@ -288,6 +290,7 @@ public class mvHuman : MonoBehaviour
             coroutineBool = true;
             StartCoroutine("MoveBack");
             status = 1;
+            back = true;
 
             stsWndCtrlScript.updStatus = 1;
         }
@@ -322,7 +325,7 @@ public class mvHuman : MonoBehaviour
             transform.Translate(0, 0, 0.4f);
             yield return new WaitForSeconds(0.01f);
         }
-        coroutineBool = false;
+        coroutineBool = mkMazeScript.dlg.activeSelf;
     }
 
     IEnumerator MoveBack()
@@ -332,7 +335,7 @@ public class mvHuman : MonoBehaviour
             transform.Translate(0, 0, -0.4f);
             yield return new WaitForSeconds(0.01f);
         }
-        coroutineBool = false;
+        coroutineBool = mkMazeScript.dlg.activeSelf;    //ゲートで戻されたときはダイアログが閉じるまで操作不能
     }
 
     public void DungeonLog(int _f, int _x, int _y)

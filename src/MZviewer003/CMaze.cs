@@ -692,17 +692,18 @@ namespace MZviewer003
                         if (x != 0)
                         {
                             hook = st[y * 2 + 1, (x - 1) * 2 + 1] / MAX_SZ;
-                            // Both sides in the same group need no edge, so the rest of this
-                            // cell's checks are skipped. That includes the upper side, which the y
-                            // branch below would otherwise still test.
-                            if (hook == group) continue;
-                            if (zz.ContainsKey(hook))
+                            // Both sides in the same group need no edge; the upper side is still
+                            // tested below.
+                            if (hook != group)
                             {
-                                hasha.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
-                            }
-                            else
-                            {
-                                jyuryoku.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
+                                if (zz.ContainsKey(hook))
+                                {
+                                    hasha.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
+                                }
+                                else
+                                {
+                                    jyuryoku.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
+                                }
                             }
                         }
                         if (y != 0)

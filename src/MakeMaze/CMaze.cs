@@ -294,11 +294,12 @@ namespace MakeMaze
 					if(group == zzz){
 						if (xx!=0){
 							zzz = mzgs[yy*2+1,(xx-1)*2+1]/MAX_SZ ;
-							if(zzz==group )continue;
-							if(zz.ContainsKey(zzz)){
-								zngo.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
-							}else{
-								room.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
+							if(zzz!=group ){
+								if(zz.ContainsKey(zzz)){
+									zngo.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
+								}else{
+									room.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
+								}
 							}
 						}
 						if(yy!=0){

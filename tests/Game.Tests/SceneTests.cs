@@ -110,6 +110,15 @@ public class SceneTests
         Assert.Empty(old.Intersect(GameObject.objects));
         Assert.Equal(840 + 800 + 2, GameObject.objects.Count(o => o.name.EndsWith("(Clone)")));
         Assert.Equal(new MakeMaze.CMaze(2).cur, m.gWall);
+
+        //列より行が多くても壁をすべて作り、すべて消す
+        m.ResetReset();
+        m.MAX_X = 10;
+        m.level = 3;
+        s.Frame();
+        Assert.Equal(430 + 400 + 2, GameObject.objects.Count(o => o.name.EndsWith("(Clone)")));
+        m.ResetReset();
+        Assert.DoesNotContain(GameObject.objects, o => o.name.EndsWith("(Clone)"));
     }
 
     [Fact]
@@ -184,6 +193,9 @@ public class SceneTests
         Assert.Equal(p.z, s.player.transform.position.z, 3);
         Assert.NotEqual(new int[] { bp.X, bp.Y }, new int[] { s.player.px, s.player.py });
         Assert.Equal(0, Cell(s, s.player.px, s.player.py));
+        float dir = s.player.dir;
+        s.Command("left");
+        Assert.Equal(dir, s.player.dir);
         s.Command("yes");
         Assert.False(s.maze.dlg.activeSelf);
         Assert.Equal(2, s.maze.level);
