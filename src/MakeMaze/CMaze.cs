@@ -224,6 +224,33 @@ namespace MakeMaze
 
 
 			int myLoop =0;
+			//エレベーターとそのひとつ下の中継点の生成
+			List<Point> ssmv = new List<Point> ();
+			// Walls the boss room on all four sides and then opens one of them at random. The joining
+			// below comes after it, so an area that was reached only through the boss room is joined
+			// again, at times by another door into the boss room.
+			for(int lvc =0 ;lvc<labyrinth.Count ; lvc++){
+				labyrinth[lvc][bp[lvc].Y+1,bp[lvc].X]=1;
+				labyrinth[lvc][bp[lvc].Y-1,bp[lvc].X]=1;
+				labyrinth[lvc][bp[lvc].Y,bp[lvc].X+1]=1;
+				labyrinth[lvc][bp[lvc].Y,bp[lvc].X-1]=1;
+				ssmv = new List<Point> ();
+				if(bp[lvc].X != 1){
+					ssmv.Add(new Point(bp[lvc].X-1,bp[lvc].Y));
+				}
+				if(bp[lvc].X != MAX_X*2-1){
+					ssmv.Add(new Point(bp[lvc].X+1,bp[lvc].Y));
+				}
+				if(bp[lvc].Y != 1){
+					ssmv.Add(new Point(bp[lvc].X,bp[lvc].Y-1));
+				}
+				if(bp[lvc].Y != MAX_Y*2-1){
+					ssmv.Add(new Point(bp[lvc].X,bp[lvc].Y+1));
+				}
+				myLoop = rd.myNext() % ssmv.Count ;
+				labyrinth[lvc][ssmv[myLoop].Y,ssmv[myLoop].X]=2;
+			}
+			myLoop =0;
 			while(true){
 				MakeGroupInfo();
 				// Stops once there is one group per floor, meaning every floor is fully connected,
@@ -248,31 +275,6 @@ namespace MakeMaze
 					}
 					ll++;
 				}
-			}
-			//エレベーターとそのひとつ下の中継点の生成
-			List<Point> ssmv = new List<Point> ();
-			// Walls the boss room on all four sides and then opens exactly one of them at random,
-			// so the boss room has a single door.
-			for(int lvc =0 ;lvc<labyrinth.Count ; lvc++){
-				labyrinth[lvc][bp[lvc].Y+1,bp[lvc].X]=1;
-				labyrinth[lvc][bp[lvc].Y-1,bp[lvc].X]=1;
-				labyrinth[lvc][bp[lvc].Y,bp[lvc].X+1]=1;
-				labyrinth[lvc][bp[lvc].Y,bp[lvc].X-1]=1;
-				ssmv = new List<Point> ();
-				if(bp[lvc].X != 1){
-					ssmv.Add(new Point(bp[lvc].X-1,bp[lvc].Y));
-				}
-				if(bp[lvc].X != MAX_X*2-1){
-					ssmv.Add(new Point(bp[lvc].X+1,bp[lvc].Y));
-				}
-				if(bp[lvc].Y != 1){
-					ssmv.Add(new Point(bp[lvc].X,bp[lvc].Y-1));
-				}
-				if(bp[lvc].Y != MAX_Y*2-1){
-					ssmv.Add(new Point(bp[lvc].X,bp[lvc].Y+1));
-				}
-				myLoop = rd.myNext() % ssmv.Count ;
-				labyrinth[lvc][ssmv[myLoop].Y,ssmv[myLoop].X]=2;
 			}
 		}
 
