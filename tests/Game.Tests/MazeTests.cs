@@ -54,30 +54,13 @@ public class MazeTests
         Assert.Equal(mz.labyrinth, new CMaze(lv).labyrinth);
     }
 
-    //部屋 p から壁(1)以外を通って届く部屋の数
-    public static int Reachable(int[,] st, System.Drawing.Point p)
-    {
-        HashSet<System.Drawing.Point> seen = new HashSet<System.Drawing.Point> { p };
-        Queue<System.Drawing.Point> q = new Queue<System.Drawing.Point>(seen);
-        int[] dx = { 1, -1, 0, 0 }, dy = { 0, 0, 1, -1 };
-        while (q.Count > 0)
-        {
-            System.Drawing.Point c = q.Dequeue();
-            for (int i = 0; i < 4; i++)
-            {
-                System.Drawing.Point n = new System.Drawing.Point(c.X + dx[i], c.Y + dy[i]);
-                if (st[c.Y * 2 + 1 + dy[i], c.X * 2 + 1 + dx[i]] != 1 && seen.Add(n)) q.Enqueue(n);
-            }
-        }
-        return seen.Count;
-    }
-
     [Fact]
     public void BossWallsLeaveEveryRoomOfTheFloorReachable()
     {
-        //レベル23はボス部屋を囲う壁で入口側の147部屋が切り離されていた
+        //レベル23はボス部屋を囲う壁で入口側の147部屋が切り離されていた。最後の壁でグループを作り直す
         CMaze mz = new CMaze(23);
-        Assert.Equal(400, Reachable(mz.cur, mz.BossPoint(22)));
+        mz.MakeGroupInfo();
+        Assert.All(mz.ginf.Values, g => Assert.Equal(mz.MAX_SZ, g.cnt));
     }
 
     [Fact]
