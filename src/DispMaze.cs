@@ -97,12 +97,12 @@ public class DispMaze : MonoBehaviour
                     gWall[i * 2 + 1, i2 * 2 + 1] == 3)
                 {
                     yks[i, i2] = 
-             (GameObject)Instantiate(gameObjects[1]);
+             Instantiate(gameObjects[1]);
                 }
                 else
                 {
                     yks[i, i2] =
-             (GameObject)Instantiate(gameObjects[0]);
+             Instantiate(gameObjects[0]);
                 }
                 yks[i, i2].transform.Translate(4 * i2+2, 0, 4 * i );
 
@@ -110,12 +110,12 @@ public class DispMaze : MonoBehaviour
                     gWall[i * 2 + 1, i2 * 2 + 1] == 4)
                 {
                     tjs[i, i2] =
-             (GameObject)Instantiate(gameObjects[1]);
+             Instantiate(gameObjects[1]);
                 }
                 else
                 {
                     tjs[i, i2] =
-             (GameObject)Instantiate(gameObjects[0]);
+             Instantiate(gameObjects[0]);
                 }
                 tjs[i, i2].transform.Translate(4 * i2 + 2, 4, 4 * i);
             }
@@ -136,7 +136,7 @@ public class DispMaze : MonoBehaviour
                     //壁を配置することでそれぞれで向きがずれるので調整する
 
 
-                    kbs[n] = (GameObject)Instantiate(defKbs[gWall[i, i2]]);
+                    kbs[n] = Instantiate(defKbs[gWall[i, i2]]);
 
                     // Even rows hold walls running along X; odd rows hold walls running along Z,
                     // which are turned 90 degrees. Each grid step is 2 units, so a cell is 4 units
@@ -156,8 +156,8 @@ public class DispMaze : MonoBehaviour
         }
 
         //床と出口部分の床を指定の場所に配置してサイズ調整
-        futa = (GameObject)Instantiate(GameObject.Find("yuka"));
-        soko = (GameObject)Instantiate(GameObject.Find("yuka"));
+        futa = Instantiate(GameObject.Find("yuka"));
+        soko = Instantiate(GameObject.Find("yuka"));
         // futa and soko are one large lid above and one large base below, covering the whole
         // MAX_X*4 by MAX_Y*4 floor.
         futa.transform.Translate(MAX_X * 2f, 5.2f, MAX_Y * 2 - 2.5f);

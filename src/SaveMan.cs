@@ -284,7 +284,7 @@ public class CStatus
     {
         // With base 16, coefficient 10 and constant 10: seed 0 gives 116 + 0 = 116, seed 9 gives
         // 26 + 4 = 30, seed 255 gives 16 + 0 = 16.
-        return ((int)(_constant / ((double)(_seed + 1)) * _coefficient + _base) + _seed % 5);
+        return ((int)(_constant / (_seed + 1) * _coefficient + _base) + _seed % 5);
     }
 
     Dictionary<string, int> race_tbl = new Dictionary<string, int>();
@@ -360,7 +360,7 @@ public class CStatus
         }
 
         this._check_xor ^= x;
-        return (int)x / 7;
+        return x / 7;
     }
 }
 

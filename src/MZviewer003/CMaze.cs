@@ -223,7 +223,7 @@ namespace MZviewer003
                     if (q.Value.end.Y != MAX_X * 2 - 1) qc.Add(new System.Drawing.Point(q.Value.end.X, q.Value.end.Y + 1));
                     // qc is never empty here. Even a corner cell has two inner sides for each of
                     // its two points.
-                    int a = (int)(mt.myNext() % (long)qc.Count);
+                    int a = mt.myNext() % qc.Count;
                     if (this.labyrinth[q.Value.floor][qc[a].Y, qc[a].X] == 1)
                     {
                         this.labyrinth[q.Value.floor][qc[a].Y, qc[a].X] = 2;
@@ -357,7 +357,7 @@ namespace MZviewer003
                 if (e_points[i].Y != 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y - 1));
                 if (e_points[i].Y != MAX_Y * 2 - 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y + 1));
                 // x is reused here as a list index. Its earlier use as a level counter is over.
-                x = (int)(mt.myNext() % (long)(checks.Count));
+                x = mt.myNext() % checks.Count;
                 this.labyrinth[i][checks[x].Y, checks[x].X] = 2;
             }
         }
@@ -490,7 +490,7 @@ namespace MZviewer003
                 }
                 else if (pl.Count != 0)
                 {
-                    int a = (int)(mtr.myNext() % (long)(pl.Count));
+                    int a = mtr.myNext() % pl.Count;
                     labyrinth[q.Value.floor][pl[a].Y, pl[a].X] = 2;
                 }
             }
@@ -595,7 +595,7 @@ namespace MZviewer003
                 }
                 else if (pl.Count != 0)
                 {
-                    int a = (int)(mtr.myNext() % (long)(pl.Count));
+                    int a = mtr.myNext() % pl.Count;
                     labyrinth[q.Value.floor][pl[a].Y, pl[a].X] = 2;
 
                 }
@@ -664,7 +664,7 @@ namespace MZviewer003
                             // One door per unfinished group in each round, then everything is
                             // regrouped, so a group id read from ginf is never used after its
                             // doors change.
-                            int a = (int)(mt.myNext() % (long)(checks.Count));
+                            int a = mt.myNext() % checks.Count;
                             labyrinth[w.Value.floor][checks[a].Y, checks[a].X] = 2;
                         }
                     }
@@ -856,7 +856,7 @@ namespace MZviewer003
                 if (val2 != -1 && val4/MAX_SZ != val2 / MAX_SZ) a.Add(new System.Drawing.Point(wkp.X - 1,wkp.Y));
                 if (val3 != -1 && val4/MAX_SZ != val3 / MAX_SZ) a.Add(new System.Drawing.Point(wkp.X + 1,wkp.Y));
                 if (a.Count != 0) {
-                    int ax = (int)(mt.myNext() % (long)(a.Count));
+                    int ax = mt.myNext() % a.Count;
                     _st[a[ax].Y, a[ax].X] = 2;
                 }
             }
@@ -1056,7 +1056,7 @@ namespace MZviewer003
         /// </summary>
         public bool Judge(int _a,int _b,int sa = 5)
         {
-            _a = (int)Math.Abs(_a - _b);
+            _a = Math.Abs(_a - _b);
             if (_a > sa) return true;
             return false;
         }
