@@ -128,14 +128,10 @@ public class CStatus
         string text = _name + "固定文字列";
         byte[] srcBuffer = System.Text.Encoding.UTF8.GetBytes(text);
         byte[] hashVal = new System.Security.Cryptography.MD5CryptoServiceProvider().ComputeHash(srcBuffer);
-        System.Text.StringBuilder sb = new System.Text.StringBuilder();
-        int ix = 0;
         _md5 = "";
         foreach (byte b in hashVal)
         {
-            sb.Append(b.ToString("x2"));
             _md5 += b.ToString("x2");
-            ix++;
         }
 
         int[] m = { 31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31 };

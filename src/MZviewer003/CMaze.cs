@@ -251,9 +251,7 @@ namespace MZviewer003
                         !AroundPoint(e_points[x1.Value.floor + 1], x1.Value.end, 6) &&
                         !AroundPoint(s_points[x1.Value.floor], x1.Value.end, 6))
                     {
-                        int s, d, f;
-                        // s is read here but not used in the test below.
-                        s = labyrinth[x1.Value.floor][x1.Value.end.Y, x1.Value.end.X] / MAX_SZ;
+                        int d, f;
                         d = labyrinth[x1.Value.floor + 1][x1.Value.start.Y, x1.Value.start.X] / MAX_SZ;
                         f = labyrinth[x1.Value.floor + 1][x1.Value.end.Y, x1.Value.end.X] / MAX_SZ;
                         // The stair only pays off if the two points fall in different groups on
@@ -989,10 +987,8 @@ namespace MZviewer003
                     // overwrites whatever is there.
                     if (_rooms[y,x] % 100 == _nn)
                     {
-                        int csw = 0, n = _rooms[y, x];
-
-                        csw = zoneL(MAXX, MAXY, x, y);
-                        switch (csw)
+                        int n = _rooms[y, x];
+                        switch (zoneL(MAXX, MAXY, x, y))
                         {
                             case 3: // UpRight
                                 if (_rooms[y - 1, x] == 0) _rooms[y - 1, x] = n + 1;
@@ -1025,9 +1021,8 @@ namespace MZviewer003
                 {
                     if (_rooms[y, x] % 100 == _nn)
                     {
-                        int csw = 0, n = _rooms[y, x];
-                        csw = zoneR(MAXX, MAXY, x, y);
-                        switch (csw)
+                        int n = _rooms[y, x];
+                        switch (zoneR(MAXX, MAXY, x, y))
                         {
                             case 0: // RightUp
                                 if (_rooms[y - 1, x] == 0) _rooms[y - 1, x] = n + 1;
@@ -1765,9 +1760,9 @@ namespace MZviewer003
             int y = _lv >> 4;
             fax = bp1[x] * 5 + y % 5;
             smar = bp2[x] * 5 + (y / 5) % 5;
-            int xax = fax % MAX_X;
+            fax %= MAX_X;
             smar %= MAX_Y;
-            return new System.Drawing.Point(xax, smar);
+            return new System.Drawing.Point(fax, smar);
         }
 
         /// <summary>

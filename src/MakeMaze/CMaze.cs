@@ -183,7 +183,6 @@ namespace MakeMaze
 					// floor's boss and this floor's entry, so stairs do not crowd those cells.
 					if(!AroundPoint(bp[check.Value.floor],check.Value.start,6) && !AroundPoint(bp[check.Value.floor+1],check.Value.start,6) && !AroundPoint(ppbp[check.Value.floor],check.Value.start,6)){
 						if(!AroundPoint(bp[check.Value.floor],check.Value.end,6) && !AroundPoint(bp[check.Value.floor+1],check.Value.end,6) && !AroundPoint(ppbp[check.Value.floor],check.Value.end,6)){
-							int fg1 = labyrinth[check.Value.floor][check.Value.end.Y,check.Value.end.X]/MAX_SZ;
 							int fg2 = labyrinth[check.Value.floor+1][check.Value.start.Y,check.Value.start.X]/MAX_SZ;
 							int fg3 = labyrinth[check.Value.floor+1][check.Value.end.Y,check.Value.end.X]/MAX_SZ;
 							// A stair is kept only where the two ends land in different groups on
@@ -284,7 +283,6 @@ namespace MakeMaze
 		/// touches it. Writes into st directly.
 		/// </summary>
 		public int ConnectRoom(int[,] st,Dictionary<int,int> zz,int group){
-			int[,] mzgs = st ;
 
 			int xx,yy,zzz;
 			List<Tuple<int,Point> > zngo = new List<Tuple<int, Point>> ();
@@ -292,10 +290,10 @@ namespace MakeMaze
 
 			for(yy=0 ;yy<MAX_Y ;yy++){
 				for(xx=0 ;xx<MAX_X ;xx++){
-					zzz = mzgs[yy*2+1,xx*2+1]/MAX_SZ ;
+					zzz = st[yy*2+1,xx*2+1]/MAX_SZ ;
 					if(group == zzz){
 						if (xx!=0){
-							zzz = mzgs[yy*2+1,(xx-1)*2+1]/MAX_SZ ;
+							zzz = st[yy*2+1,(xx-1)*2+1]/MAX_SZ ;
 							if(zzz!=group ){
 								if(zz.ContainsKey(zzz)){
 									zngo.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
@@ -305,7 +303,7 @@ namespace MakeMaze
 							}
 						}
 						if(yy!=0){
-							zzz = mzgs[(yy-1)*2+1,xx*2+1]/MAX_SZ ;
+							zzz = st[(yy-1)*2+1,xx*2+1]/MAX_SZ ;
 							if(zzz!=group ){
 								if(zz.ContainsKey(zzz)){
 									zngo.Add(new Tuple<int, Point>(zzz, new Point(xx*2+1,yy*2+1-1) ));
@@ -319,11 +317,11 @@ namespace MakeMaze
 				}
 			}
 			if(room.Count!=0){
-				mzgs[room[0].Item2.Y,room[0].Item2.X] = 2 ;
+				st[room[0].Item2.Y,room[0].Item2.X] = 2 ;
 				return room[0].Item1 ;
 			}
 			if(zngo.Count!=0){
-				mzgs[zngo[0].Item2.Y,zngo[0].Item2.X] = 2 ;
+				st[zngo[0].Item2.Y,zngo[0].Item2.X] = 2 ;
 				return zngo[0].Item1 ;
 			}
 
@@ -1674,7 +1672,7 @@ namespace MakeMaze
 
 		public int[,] mode1(int _lv){
 
-			int c, c11, c22, r, e, s, rms, rmx, rmy, basis;
+			int c, c11, c22, r, s, rms, rmx, basis;
 			int[,] st = new int[MAX_Y * 2 + 1, MAX_X * 2 + 1];
 			int[,] rooms = new int[MAX_Y , MAX_X ];
 			
@@ -2025,7 +2023,7 @@ namespace MakeMaze
 
 
 			mzs[0,0] = seed ; 
-			int j,jj;
+			int j;
 
 			for(j=0 ; j<MAX_X ;j++){
 				mzs[0,j*2+1]=1;
@@ -2040,7 +2038,7 @@ namespace MakeMaze
 
 
 
-			int cc,dd,ee,ff,gg,hh,kk,nx,ny;
+			int cc,dd,ee,ff,gg,hh,kk;
 			int amari = 0 ;
 			for(cc=0 ; cc<RM/2;){
 				ee = 1 + rd.myNext()%RS ; 
