@@ -54,18 +54,18 @@ namespace MakeMaze
 
 
 		public CMaze(int lv){ 
-			Tuple<int ,int> abc = calcu(lv);
+			Tuple<int ,int> lvSet = calcu(lv);
 			labyrinth = new List<int[,]> ();
 			// Offset of this level inside its set. Example: lv=14 with (3,10) gives (14-10)%3=1,
 			// so the set is levels 13..15 and this level is labyrinth[1].
-			int choice = (lv-abc.Item2) % abc.Item1 ;
-			for(int i=0 ; i<abc.Item1 ;i++){
+			int choice = (lv-lvSet.Item2) % lvSet.Item1 ;
+			for(int i=0 ; i<lvSet.Item1 ;i++){
 				labyrinth.Add(make1st(lv-choice+i));
 			}
 			start_lv = lv-choice ;
-			end_lv = lv - choice + abc.Item1 - 1 ;
+			end_lv = lv - choice + lvSet.Item1 - 1 ;
 			MakeGroupInfo();
-			if(abc.Item1==1){
+			if(lvSet.Item1==1){
 				singleCorrect(labyrinth[0],0);
 				// Each pass can merge groups and refreshes ginf, so the next pass runs only while
 				// more than one reachable area remains.
@@ -81,7 +81,7 @@ namespace MakeMaze
 				labyrinth[0][ppbp.Y*2+1,ppbp.X*2+1]=1;
 			}else{
 				MultiCorrect();
-				for(int i=0 ; i<abc.Item1 ;i++){
+				for(int i=0 ; i<lvSet.Item1 ;i++){
 					Numbering (labyrinth[i],99);
 
 					Point bp = BossPoint(lv-choice+i);
@@ -202,17 +202,17 @@ namespace MakeMaze
 
 			//グループ１の確認
 			for(int i=0 ;i<labyrinth.Count ;i++){
-				Dictionary<int,int> haiyuu = new Dictionary<int, int>();
-				int bufnum = labyrinth[i][ppbp[i].Y,ppbp[i].X]/MAX_SZ;
-				haiyuu.Add(bufnum,1);
+				Dictionary<int,int> reached = new Dictionary<int, int>();
+				int grp = labyrinth[i][ppbp[i].Y,ppbp[i].X]/MAX_SZ;
+				reached.Add(grp,1);
 				for(int j=0 ;j<MAX_Y ;j++){
 					for(int k=0 ;k<MAX_X ;k++){
-						bufnum = labyrinth[i][j*2+1,k*2+1]/MAX_SZ;
-						if(!haiyuu.ContainsKey(bufnum)){
-							haiyuu.Add(bufnum,1);
-							int ax = ConnectRoom(labyrinth[i],haiyuu,bufnum);
-							if(ax!=-1 && !haiyuu.ContainsKey(ax) ){
-								haiyuu.Add(ax,1);
+						grp = labyrinth[i][j*2+1,k*2+1]/MAX_SZ;
+						if(!reached.ContainsKey(grp)){
+							reached.Add(grp,1);
+							int other = ConnectRoom(labyrinth[i],reached,grp);
+							if(other!=-1 && !reached.ContainsKey(other) ){
+								reached.Add(other,1);
 							}
 						}
 					}
@@ -224,7 +224,7 @@ namespace MakeMaze
 
 			int myLoop =0;
 			//エレベーターとそのひとつ下の中継点の生成
-			List<Point> ssmv = new List<Point> ();
+			List<Point> bossDoors = new List<Point> ();
 			// Walls the boss room on all four sides and then opens one of them at random. The joining
 			// below comes after it, so an area that was reached only through the boss room is joined
 			// again, at times by another door into the boss room.
@@ -233,21 +233,21 @@ namespace MakeMaze
 				labyrinth[lvc][bp[lvc].Y-1,bp[lvc].X]=1;
 				labyrinth[lvc][bp[lvc].Y,bp[lvc].X+1]=1;
 				labyrinth[lvc][bp[lvc].Y,bp[lvc].X-1]=1;
-				ssmv = new List<Point> ();
+				bossDoors = new List<Point> ();
 				if(bp[lvc].X != 1){
-					ssmv.Add(new Point(bp[lvc].X-1,bp[lvc].Y));
+					bossDoors.Add(new Point(bp[lvc].X-1,bp[lvc].Y));
 				}
 				if(bp[lvc].X != MAX_X*2-1){
-					ssmv.Add(new Point(bp[lvc].X+1,bp[lvc].Y));
+					bossDoors.Add(new Point(bp[lvc].X+1,bp[lvc].Y));
 				}
 				if(bp[lvc].Y != 1){
-					ssmv.Add(new Point(bp[lvc].X,bp[lvc].Y-1));
+					bossDoors.Add(new Point(bp[lvc].X,bp[lvc].Y-1));
 				}
 				if(bp[lvc].Y != MAX_Y*2-1){
-					ssmv.Add(new Point(bp[lvc].X,bp[lvc].Y+1));
+					bossDoors.Add(new Point(bp[lvc].X,bp[lvc].Y+1));
 				}
-				myLoop = rd.myNext() % ssmv.Count ;
-				labyrinth[lvc][ssmv[myLoop].Y,ssmv[myLoop].X]=2;
+				myLoop = rd.myNext() % bossDoors.Count ;
+				labyrinth[lvc][bossDoors[myLoop].Y,bossDoors[myLoop].X]=2;
 			}
 			myLoop =0;
 			while(true){
@@ -257,17 +257,17 @@ namespace MakeMaze
 				if(ginf.Count==labyrinth.Count)break;
 				if(++myLoop>=10)break;
 				for(int i=0 ;i<labyrinth.Count ;i++){
-					Dictionary<int,int> haiyuu = new Dictionary<int, int>();
-					int bufnum = labyrinth[i][ppbp[i].Y,ppbp[i].X]/MAX_SZ;
-					haiyuu.Add(bufnum,1);
+					Dictionary<int,int> reached = new Dictionary<int, int>();
+					int grp = labyrinth[i][ppbp[i].Y,ppbp[i].X]/MAX_SZ;
+					reached.Add(grp,1);
 					for(int j=0 ;j<MAX_Y ;j++){
 						for(int k=0 ;k<MAX_X ;k++){
-							bufnum = labyrinth[i][j*2+1,k*2+1]/MAX_SZ;
-							if(!haiyuu.ContainsKey(bufnum)){
-								haiyuu.Add(bufnum,1);
-								int ax = ConnectRoom(labyrinth[i],haiyuu,bufnum);
-								if(ax!=-1 && !haiyuu.ContainsKey(ax) ){
-									haiyuu.Add(ax,1);
+							grp = labyrinth[i][j*2+1,k*2+1]/MAX_SZ;
+							if(!reached.ContainsKey(grp)){
+								reached.Add(grp,1);
+								int other = ConnectRoom(labyrinth[i],reached,grp);
+								if(other!=-1 && !reached.ContainsKey(other) ){
+									reached.Add(other,1);
 								}
 							}
 						}
@@ -278,37 +278,37 @@ namespace MakeMaze
 		}
 
 		/// <summary>
-		/// Opens a door between group and a touching group, choosing a group not yet in zz first.
+		/// Opens a door between group and a touching group, choosing a group not yet in reached first.
 		/// Only left and upper neighbours are scanned. Returns the other group, or -1 when nothing
 		/// touches it. Writes into st directly.
 		/// </summary>
-		public int ConnectRoom(int[,] st,Dictionary<int,int> zz,int group){
+		public int ConnectRoom(int[,] st,Dictionary<int,int> reached,int group){
 
-			int xx,yy,zzz;
-			List<Tuple<int,Point> > zngo = new List<Tuple<int, Point>> ();
-			List<Tuple<int,Point> > room = new List<Tuple<int, Point>> ();
+			int xx,yy,grp;
+			List<Tuple<int,Point> > toReached = new List<Tuple<int, Point>> ();
+			List<Tuple<int,Point> > toNew = new List<Tuple<int, Point>> ();
 
 			for(yy=0 ;yy<MAX_Y ;yy++){
 				for(xx=0 ;xx<MAX_X ;xx++){
-					zzz = st[yy*2+1,xx*2+1]/MAX_SZ ;
-					if(group == zzz){
+					grp = st[yy*2+1,xx*2+1]/MAX_SZ ;
+					if(group == grp){
 						if (xx!=0){
-							zzz = st[yy*2+1,(xx-1)*2+1]/MAX_SZ ;
-							if(zzz!=group ){
-								if(zz.ContainsKey(zzz)){
-									zngo.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
+							grp = st[yy*2+1,(xx-1)*2+1]/MAX_SZ ;
+							if(grp!=group ){
+								if(reached.ContainsKey(grp)){
+									toReached.Add(new Tuple<int, Point>( grp, new Point(xx*2+1-1,yy*2+1) ));
 								}else{
-									room.Add(new Tuple<int, Point>( zzz, new Point(xx*2+1-1,yy*2+1) ));
+									toNew.Add(new Tuple<int, Point>( grp, new Point(xx*2+1-1,yy*2+1) ));
 								}
 							}
 						}
 						if(yy!=0){
-							zzz = st[(yy-1)*2+1,xx*2+1]/MAX_SZ ;
-							if(zzz!=group ){
-								if(zz.ContainsKey(zzz)){
-									zngo.Add(new Tuple<int, Point>(zzz, new Point(xx*2+1,yy*2+1-1) ));
+							grp = st[(yy-1)*2+1,xx*2+1]/MAX_SZ ;
+							if(grp!=group ){
+								if(reached.ContainsKey(grp)){
+									toReached.Add(new Tuple<int, Point>(grp, new Point(xx*2+1,yy*2+1-1) ));
 								}else{
-									room.Add(new Tuple<int, Point>(zzz, new Point(xx*2+1,yy*2+1-1) ));
+									toNew.Add(new Tuple<int, Point>(grp, new Point(xx*2+1,yy*2+1-1) ));
 								}
 
 							}
@@ -316,19 +316,19 @@ namespace MakeMaze
 					}
 				}
 			}
-			if(room.Count!=0){
-				st[room[0].Item2.Y,room[0].Item2.X] = 2 ;
-				return room[0].Item1 ;
+			if(toNew.Count!=0){
+				st[toNew[0].Item2.Y,toNew[0].Item2.X] = 2 ;
+				return toNew[0].Item1 ;
 			}
-			if(zngo.Count!=0){
-				st[zngo[0].Item2.Y,zngo[0].Item2.X] = 2 ;
-				return zngo[0].Item1 ;
+			if(toReached.Count!=0){
+				st[toReached[0].Item2.Y,toReached[0].Item2.X] = 2 ;
+				return toReached[0].Item1 ;
 			}
 
 			return -1 ;
 		}
-		public bool AroundPoint(Point Ba,Point ff , int range){
-			if(Ba.X - range <= ff.X && ff.X <= Ba.X+range && Ba.Y-range <= ff.Y && ff.Y <= Ba.Y+range){
+		public bool AroundPoint(Point center,Point pt , int range){
+			if(center.X - range <= pt.X && pt.X <= center.X+range && center.Y-range <= pt.Y && pt.Y <= center.Y+range){
 				return true ;
 			}
 			return false;
@@ -337,22 +337,22 @@ namespace MakeMaze
 		//一本道の対策 ドアを開ける
 		public void singleCorrect2(int[,] _st){
 			MersenneTwisterRandom.MersenneTwister rd = new MersenneTwisterRandom.MersenneTwister(_st[0,0]);
-			Dictionary<Tuple<int,int>, List<Point> > hehe = new Dictionary<Tuple<int, int>, List<Point>>();
+			Dictionary<Tuple<int,int>, List<Point> > walls = new Dictionary<Tuple<int, int>, List<Point>>();
 			for(int y=0 ;y<MAX_Y ;y++){
 				for(int x=0 ;x<MAX_X ;x++){
-					int num = _st[y*2+1,x*2+1]/MAX_SZ ;
+					int grp = _st[y*2+1,x*2+1]/MAX_SZ ;
 					if(x!=0){
 						if(_st[y*2+1,x*2+1-1]==1){
-							int num_r = _st[y*2+1,(x-1)*2+1]/MAX_SZ ;
-							if(num != num_r ){
-								int nn1 = Math.Min(num,num_r);
-								int nn2 = Math.Max(num,num_r);
-								if(hehe.ContainsKey(new Tuple<int,int>(nn1,nn2 ))){
-									hehe[new Tuple<int,int>(nn1,nn2 ) ].Add(new Point(x*2+1-1,y*2+1) );
+							int grp_l = _st[y*2+1,(x-1)*2+1]/MAX_SZ ;
+							if(grp != grp_l ){
+								int lo = Math.Min(grp,grp_l);
+								int hi = Math.Max(grp,grp_l);
+								if(walls.ContainsKey(new Tuple<int,int>(lo,hi ))){
+									walls[new Tuple<int,int>(lo,hi ) ].Add(new Point(x*2+1-1,y*2+1) );
 								}else {
-									List<Point> ss = new List<Point>();
-									ss.Add(new Point(x*2+1-1,y*2+1) );
-									hehe.Add(new Tuple<int, int>(nn1, nn2),ss );
+									List<Point> list = new List<Point>();
+									list.Add(new Point(x*2+1-1,y*2+1) );
+									walls.Add(new Tuple<int, int>(lo, hi),list );
 								}
 							}
 						}
@@ -363,16 +363,16 @@ namespace MakeMaze
 
 					if(y!=0){
 						if(_st[y*2+1-1,x*2+1]==1){
-							int num_u = _st[(y-1)*2+1,x*2+1]/MAX_SZ ;
-							if(num != num_u ){
-								int nn1 = Math.Min(num,num_u);
-								int nn2 = Math.Max(num,num_u);
-								if(hehe.ContainsKey(new Tuple<int,int>(nn1,nn2 ))){
-									hehe[new Tuple<int,int>(nn1,nn2 ) ].Add(new Point(x*2+1,y*2+1-1) );
+							int grp_u = _st[(y-1)*2+1,x*2+1]/MAX_SZ ;
+							if(grp != grp_u ){
+								int lo = Math.Min(grp,grp_u);
+								int hi = Math.Max(grp,grp_u);
+								if(walls.ContainsKey(new Tuple<int,int>(lo,hi ))){
+									walls[new Tuple<int,int>(lo,hi ) ].Add(new Point(x*2+1,y*2+1-1) );
 								}else {
-									List<Point> ss = new List<Point>();
-									ss.Add(new Point(x*2+1,y*2+1-1) );
-									hehe.Add(new Tuple<int, int>(nn1, nn2),ss );
+									List<Point> list = new List<Point>();
+									list.Add(new Point(x*2+1,y*2+1-1) );
+									walls.Add(new Tuple<int, int>(lo, hi),list );
 								}
 							}
 						}
@@ -382,54 +382,54 @@ namespace MakeMaze
 
 				}
 			}
-			foreach(var dd in hehe){
-				Point brr =  dd.Value[rd.myNext() % dd.Value.Count] ;
-				_st[brr.Y,brr.X]=2;
+			foreach(var pair in walls){
+				Point door =  pair.Value[rd.myNext() % pair.Value.Count] ;
+				_st[door.Y,door.X]=2;
 			}
 		}
 		//の行き止まりと調整 cmc = 0 end / cmc = 1 start
 		public void singleCorrect(int[,] _st , int cmc){
 			MersenneTwisterRandom.MersenneTwister rdr = new MersenneTwisterRandom.MersenneTwister(_st[0,0]+cmc);
-			foreach(var hoge in ginf){
-				Point test =hoge.Value.start ;
+			foreach(var info in ginf){
+				Point test =info.Value.start ;
 				if(cmc==0){
-					test = hoge.Value.end ;
+					test = info.Value.end ;
 				}
-				int fpersu = _st[test.Y,test.X];
-				int weeeo1 =-1;
-				int weeeo2 =-1;
-				int weeeo3 =-1;
-				int weeeo4 =-1;
+				int cell = _st[test.Y,test.X];
+				int above =-1;
+				int below =-1;
+				int left =-1;
+				int right =-1;
 				if( test.Y != 1){
 					// Two steps is the neighbouring room cell; the single step in between is the
 					// wall checked below.
-					weeeo1 = _st[test.Y-2,test.X];
+					above = _st[test.Y-2,test.X];
 				}
 				if(test.Y != MAX_Y * 2 - 1){
-					weeeo2 = _st[test.Y+2,test.X];
+					below = _st[test.Y+2,test.X];
 				}
 				if( test.X != 1){
-					weeeo3 = _st[test.Y,test.X-2];
+					left = _st[test.Y,test.X-2];
 				}
 				if(test.X != MAX_X * 2 - 1){
-					weeeo4 = _st[test.Y,test.X+2];
+					right = _st[test.Y,test.X+2];
 				}
-				List<Point> wwffmm = new List<Point>();
-				if(weeeo1 != -1 && fpersu/MAX_SZ != weeeo1/MAX_SZ){
-					wwffmm.Add(new Point(test.X,test.Y-1));
+				List<Point> doors = new List<Point>();
+				if(above != -1 && cell/MAX_SZ != above/MAX_SZ){
+					doors.Add(new Point(test.X,test.Y-1));
 				}
-				if(weeeo2 != -1 && fpersu/MAX_SZ != weeeo2/MAX_SZ){
-					wwffmm.Add(new Point(test.X,test.Y+1));
+				if(below != -1 && cell/MAX_SZ != below/MAX_SZ){
+					doors.Add(new Point(test.X,test.Y+1));
 				}
-				if(weeeo3 != -1 && fpersu/MAX_SZ != weeeo3/MAX_SZ){
-					wwffmm.Add(new Point(test.X-1,test.Y));
+				if(left != -1 && cell/MAX_SZ != left/MAX_SZ){
+					doors.Add(new Point(test.X-1,test.Y));
 				}
-				if(weeeo4 != -1 && fpersu/MAX_SZ != weeeo4/MAX_SZ){
-					wwffmm.Add(new Point(test.X+1,test.Y));
+				if(right != -1 && cell/MAX_SZ != right/MAX_SZ){
+					doors.Add(new Point(test.X+1,test.Y));
 				}
-				if (wwffmm.Count != 0){
-					int amaagk = rdr.myNext() % wwffmm.Count ;
-					_st[wwffmm[amaagk].Y,wwffmm[amaagk].X] = 2 ;
+				if (doors.Count != 0){
+					int pick = rdr.myNext() % doors.Count ;
+					_st[doors[pick].Y,doors[pick].X] = 2 ;
 				}
 
 
@@ -480,33 +480,33 @@ namespace MakeMaze
 					// Right after Numbering every room cell holds a label, so -1 is never seen
 					// here.
 					if (-1 != stg[i,j]){
-						int ptr = stg[i,j]/MAX_SZ ;
-						int zzn = stg[i,j]%MAX_SZ ;
+						int grp = stg[i,j]/MAX_SZ ;
+						int val = stg[i,j]%MAX_SZ ;
 
-						GRPInfo aaa;
-						if(ginf.ContainsKey(new Tuple<int,int>(_f,ptr) )){
-							aaa = ginf[new Tuple<int,int>(_f,ptr)];
-							aaa.cnt++;
-							if(aaa.start_val>zzn ){
-								aaa.start = new Point(j,i);
-								aaa.start_val = zzn;
+						GRPInfo info;
+						if(ginf.ContainsKey(new Tuple<int,int>(_f,grp) )){
+							info = ginf[new Tuple<int,int>(_f,grp)];
+							info.cnt++;
+							if(info.start_val>val ){
+								info.start = new Point(j,i);
+								info.start_val = val;
 							}
-							if(aaa.end_val<zzn ){
-								aaa.end = new Point(j,i);
-								aaa.end_val = zzn;
+							if(info.end_val<val ){
+								info.end = new Point(j,i);
+								info.end_val = val;
 							}
 
-							ginf[new Tuple<int,int>(_f,ptr) ] = aaa ;
+							ginf[new Tuple<int,int>(_f,grp) ] = info ;
 
 						}else{
-							aaa = new GRPInfo();
-							aaa.floor = _f;
-							aaa.cnt = 1;
-							aaa.start = new Point (j,i);
-							aaa.end = new Point (j,i);
-							aaa.start_val = zzn ;
-							aaa.end_val =zzn;
-							ginf.Add(new Tuple<int,int>(_f,ptr) ,aaa);
+							info = new GRPInfo();
+							info.floor = _f;
+							info.cnt = 1;
+							info.start = new Point (j,i);
+							info.end = new Point (j,i);
+							info.start_val = val ;
+							info.end_val =val;
+							ginf.Add(new Tuple<int,int>(_f,grp) ,info);
 						}
 					}
 				}
@@ -681,14 +681,14 @@ namespace MakeMaze
 				for(j=0 ;j<_rct.Width ; j++){
 					if(anomaly==0 || (rd.myNext()&15) != 0 ){
 
-						int nrm = ( j + _rct.Left)*2+1 ;
-						int ank = ( i +_rct.Top )*2+1 ;
+						int gx = ( j + _rct.Left)*2+1 ;
+						int gy = ( i +_rct.Top )*2+1 ;
 
-						_mz[ank,nrm] = -1 ;
-						_mz[ank-1,nrm] = 0 ; 
-						_mz[ank+1,nrm] = 0 ;
-						_mz[ank,nrm-1] = 0 ; 
-						_mz[ank,nrm+1] = 0 ;
+						_mz[gy,gx] = -1 ;
+						_mz[gy-1,gx] = 0 ; 
+						_mz[gy+1,gx] = 0 ;
+						_mz[gy,gx-1] = 0 ; 
+						_mz[gy,gx+1] = 0 ;
 					}
 				}
 			}
@@ -728,65 +728,65 @@ namespace MakeMaze
 				case 7: _rooms[0,0]=101;
 					break;
 				default : 
-					int xxx =3 + rd.myNext()%3 ;
+					int seeds =3 + rd.myNext()%3 ;
 					
-					while(xxx != 0){
-						xxx-- ;
-						_rooms[rd.myNext()%_rct.Height , rd.myNext()%_rct.Width] = xxx*100+1;
+					while(seeds != 0){
+						seeds-- ;
+						_rooms[rd.myNext()%_rct.Height , rd.myNext()%_rct.Width] = seeds*100+1;
 					}
 					break;
 				
 			}
-			int nn = 1 ;
-			int kk ;
-			int rr = MAX_SZ ;
-			bool tt = ((rd.myNext()&1)==1);
+			int step = 1 ;
+			int empty ;
+			int rest = MAX_SZ ;
+			bool turnLeft = ((rd.myNext()&1)==1);
 			// Bounded at MAX_SZ steps in case some cells can never be reached; otherwise ends when
 			// no cell is still 0.
-			while(rr!=0){
-				rr-- ;
-				if(tt){
-					roteto_L(_rooms , nn );
+			while(rest!=0){
+				rest-- ;
+				if(turnLeft){
+					roteto_L(_rooms , step );
 
 				}else{
-					roteto_R(_rooms , nn );
+					roteto_R(_rooms , step );
 				}
-				nn++ ;
+				step++ ;
 				
-				kk = 0 ;
+				empty = 0 ;
 				for(i=0 ;i<_rct.Height ; i++){
 					for(j=0 ;j<_rct.Width ; j++){
 						if(_rooms[i,j] == 0 ){
-							kk++;
+							empty++;
 						}
 					}
 				}
 				
-				if(kk==0)break;
+				if(empty==0)break;
 			}
 			
 			for(i=0 ;i<_rct.Height ; i++){
 				for(j=0 ;j<_rct.Width ; j++){
 					
-					int nrm = ( j + _rct.Left)*2+1 ;
-					int ank = ( i +_rct.Top )*2+1 ;
+					int gx = ( j + _rct.Left)*2+1 ;
+					int gy = ( i +_rct.Top )*2+1 ;
 					
 					// Spiral values that differ by more than 1 are not consecutive steps, so a
 					// wall goes between them.
 					if(i ==0 || Judge(_rooms[i-1,j],_rooms[i,j],1) ){
-						_mz[ank-1,nrm] = 1 ;
+						_mz[gy-1,gx] = 1 ;
 					}
 					
 					if(i == _rct.Height-1 || Judge(_rooms[i+1,j],_rooms[i,j],1) ){
-						_mz[ank+1,nrm] = 1 ;
+						_mz[gy+1,gx] = 1 ;
 					}
 					
 					if(j ==0 || Judge(_rooms[i,j-1],_rooms[i,j],1) ){
-						_mz[ank,nrm-1] = 1 ;
+						_mz[gy,gx-1] = 1 ;
 					}
 					
 					if(j == _rct.Width-1 || Judge(_rooms[i,j+1],_rooms[i,j],1) ){
-						_mz[ank,nrm+1] = 1 ;
+						_mz[gy,gx+1] = 1 ;
 					}
 				}
 			}
@@ -830,10 +830,10 @@ namespace MakeMaze
 					cpyst[y*2+1-1, i*2+1] = st[ (y+rc.Top)*2+1-1 , (i+rc.Left)*2+1 ];
 				}
 			}
-			int wwwdddss = st.GetLength(0)/2 ;
-			int wwwaaass = st.GetLength(1)/2;
-			for(int y=0 ;y<wwwdddss ;y++){
-				for(i=0 ;i<wwwaaass ;i++){
+			int rows = st.GetLength(0)/2 ;
+			int cols = st.GetLength(1)/2;
+			for(int y=0 ;y<rows ;y++){
+				for(i=0 ;i<cols ;i++){
 					st[y*2+1 , i*2+1+1] = cpyst[y%rc.Height*2+1 , i%rc.Width*2+1 +1 ];
 					st[y*2+1 , i*2+1-1] = cpyst[y%rc.Height*2+1 , i%rc.Width*2+1 -1 ];
 					st[y*2+1+1, i*2+1] = cpyst[y%rc.Height*2+1+1 , i%rc.Width*2+1];
@@ -849,76 +849,76 @@ namespace MakeMaze
 		public void Ring(int[,] st,Rectangle rc){
 			// Concentric rings: the border of rc is 1 and each layer inward is one higher; walls
 			// go between different layers, so rings are closed unless other passes open them.
-			int thed , coo ;
-			int[,] tklt = new int[rc.Height,rc.Width];
-			int nn = 0 ; 
+			int y , x ;
+			int[,] work = new int[rc.Height,rc.Width];
+			int ring = 0 ; 
 			
 			
-			for(coo=0 ;coo<rc.Width ;coo++){
-				tklt[ 0 , coo ] = nn+1 ;
-				tklt[rc.Height-1 , coo] = nn+1 ;
+			for(x=0 ;x<rc.Width ;x++){
+				work[ 0 , x ] = ring+1 ;
+				work[rc.Height-1 , x] = ring+1 ;
 			}
-			for(thed=0 ;thed<rc.Height ;thed++){
-				tklt[thed , 0 ] = nn+1 ;
-				tklt[thed , rc.Width-1  ] = nn+1 ;
+			for(y=0 ;y<rc.Height ;y++){
+				work[y , 0 ] = ring+1 ;
+				work[y , rc.Width-1  ] = ring+1 ;
 			}
 			
-			nn++ ;
+			ring++ ;
 			while(true){
-				int zz = 0;
-				for(thed=0 ;thed<rc.Height ;thed++){
-					for(coo=0 ;coo<rc.Width ;coo++){
-						if(tklt[thed,coo]==0 ){
-							zz++ ;
+				int zeros = 0;
+				for(y=0 ;y<rc.Height ;y++){
+					for(x=0 ;x<rc.Width ;x++){
+						if(work[y,x]==0 ){
+							zeros++ ;
 						}
 					}
 				}
-				if(zz==0)break;
-				for(thed=0 ;thed<rc.Height ;thed++){
-					for(coo=0 ;coo<rc.Width ;coo++){
-						if(tklt[thed,coo]==nn){
-							if(thed!=0 && tklt[thed-1,coo]==0){
-								tklt[thed-1,coo] = nn+1 ;
+				if(zeros==0)break;
+				for(y=0 ;y<rc.Height ;y++){
+					for(x=0 ;x<rc.Width ;x++){
+						if(work[y,x]==ring){
+							if(y!=0 && work[y-1,x]==0){
+								work[y-1,x] = ring+1 ;
 							}
-							if(thed!=rc.Height-1 && tklt[thed+1,coo]==0){
-								tklt[thed+1,coo] = nn+1 ;
+							if(y!=rc.Height-1 && work[y+1,x]==0){
+								work[y+1,x] = ring+1 ;
 							}
-							if(coo!=0 && tklt[thed,coo-1]==0){
-								tklt[thed,coo-1] = nn+1 ;
+							if(x!=0 && work[y,x-1]==0){
+								work[y,x-1] = ring+1 ;
 							}
-							if(coo!=rc.Width-1 && tklt[thed,coo+1]==0){
-								tklt[thed,coo+1] = nn+1 ;
+							if(x!=rc.Width-1 && work[y,x+1]==0){
+								work[y,x+1] = ring+1 ;
 							}
 						}
 					}
 				}
-				nn++ ;
+				ring++ ;
 			}
 			
-			for(thed = 0 ;thed<rc.Height ;thed++){
-				for(coo= 0 ;coo<rc.Width ;coo++){
-					int ax = (coo+rc.Left)*2+1 ;
-					int ay = (thed+rc.Top)*2+1 ;
+			for(y = 0 ;y<rc.Height ;y++){
+				for(x= 0 ;x<rc.Width ;x++){
+					int ax = (x+rc.Left)*2+1 ;
+					int ay = (y+rc.Top)*2+1 ;
 					
 					
-					if(thed==0 || Judge(tklt[thed-1,coo] , tklt[thed,coo] , 0 )  ){
+					if(y==0 || Judge(work[y-1,x] , work[y,x] , 0 )  ){
 						st[ay-1,ax] = 1 ;
 					}else {
 						st[ay-1,ax] = 0;
 					}
 					
-					if(thed==rc.Height-1 || Judge(tklt[thed+1,coo] , tklt[thed,coo] ,0  )  ){
+					if(y==rc.Height-1 || Judge(work[y+1,x] , work[y,x] ,0  )  ){
 						st[ay+1,ax] = 1 ;
 					}else{
 						st[ay+1,ax] = 0;
 					}
 					
-					if(coo==0|| Judge(tklt[thed,coo-1] , tklt[thed,coo] ,0    )   ){
+					if(x==0|| Judge(work[y,x-1] , work[y,x] ,0    )   ){
 						st[ay,ax-1] = 1 ;
 					}else{
 						st[ay,ax-1] = 0;
 					}
-					if(coo==rc.Width-1 ||  Judge(tklt[thed,coo+1] , tklt[thed,coo]  ,0 )  ){
+					if(x==rc.Width-1 ||  Judge(work[y,x+1] , work[y,x]  ,0 )  ){
 						st[ay,ax+1] = 1 ;
 					}else {
 						st[ay,ax+1] = 0;
@@ -939,16 +939,16 @@ namespace MakeMaze
 
 			int[,] rooms =  new int[ rc.Height , rc.Width ];
 
-			int i, j, c,kk,nx,ny,nh,nz,mm,nn ;
+			int i, j, c,rest,nx,ny,right,down,gx,gy ;
 
 			for(  i = 0; i < rc.Height; i ++){
 				for(   j = 0; j < rc.Width; j ++){
-					int rr = (j+rc.Left)*2 + 1;
-					int ll = (i+rc.Top)*2 + 1;
-					st[ll+1, rr]= 0  ;
-					st[ll-1, rr]= 0  ;
-					st[ll, rr+1]= 0  ;
-					st[ll, rr-1]= 0  ;
+					int x = (j+rc.Left)*2 + 1;
+					int y = (i+rc.Top)*2 + 1;
+					st[y+1, x]= 0  ;
+					st[y-1, x]= 0  ;
+					st[y, x+1]= 0  ;
+					st[y, x-1]= 0  ;
 				}
 			}
 
@@ -968,9 +968,9 @@ namespace MakeMaze
 			}
 
 
-			List<Point> yyhh = new List<Point>();
+			List<Point> doors = new List<Point>();
 			int miss = 0 ;
-			for(   kk = 3; kk > 0;   ){
+			for(   rest = 3; rest > 0;   ){
 				if(miss >= 10)break;
 				
 				// rc must be at least 4 wide and high or this modulus is zero or negative.
@@ -978,16 +978,16 @@ namespace MakeMaze
 				ny = rd.myNext() % (rc.Height-3);
 				
 				if(nx > ny) {
-					nh = 3;
-					nz = 2;
+					right = 3;
+					down = 2;
 				} else  {
-					nh = 2;
-					nz = 3;
+					right = 2;
+					down = 3;
 				}
 				
 				bool flg = false;
-				for(  i = 0; i < nz; i ++){
-					for(   j = 0; j < nh; j ++){
+				for(  i = 0; i < down; i ++){
+					for(   j = 0; j < right; j ++){
 						if(rooms[ny + i, nx + j] != 0){
 							flg = true;
 							miss++;
@@ -1019,67 +1019,67 @@ namespace MakeMaze
 				}
 
 				if( flg == false ) {
-					for(  i = 0; i < nz; i ++){
-						for(   j = 0; j < nh; j ++){
-							rooms[ny + i, nx + j] = 10+kk;
+					for(  i = 0; i < down; i ++){
+						for(   j = 0; j < right; j ++){
+							rooms[ny + i, nx + j] = 10+rest;
 						}
 					}
 					if(nx > ny) {
 						for(  j = ny - 1; j != -1; j --){
-							rooms[j, nx + 1] = 90+kk;
+							rooms[j, nx + 1] = 90+rest;
 						}
 					}else  {
 						for(   c = nx - 1; c != -1; c --){
-							rooms[ny + 1, c] = 90+kk;
+							rooms[ny + 1, c] = 90+rest;
 						}
 					}
 					for(   i = 0; i < rc.Height; i ++){
 						for(   j = 0; j < rc.Width; j ++){
-							mm = (j+rc.Left) * 2 +1;
-							nn = (i+rc.Top) * 2 +1;
-							int aa = rooms[i , j];
-							if(i > 0 && Judge(aa, rooms[i-1, j])){
-								st[nn-1, mm]= 1  ;
+							gx = (j+rc.Left) * 2 +1;
+							gy = (i+rc.Top) * 2 +1;
+							int room = rooms[i , j];
+							if(i > 0 && Judge(room, rooms[i-1, j])){
+								st[gy-1, gx]= 1  ;
 							}
-							if(i < rc.Height-1 && Judge(aa, rooms[i+1, j])){
-								st[nn+1, mm]= 1  ;
+							if(i < rc.Height-1 && Judge(room, rooms[i+1, j])){
+								st[gy+1, gx]= 1  ;
 							}
-							if(j > 0 && Judge(aa, rooms[i, j-1])){
-								st[nn, mm-1]= 1  ;
+							if(j > 0 && Judge(room, rooms[i, j-1])){
+								st[gy, gx-1]= 1  ;
 							}
-							if(j < rc.Width-1 && Judge(aa, rooms[i, j+1])){
-								st[nn, mm+1]= 1  ;
+							if(j < rc.Width-1 && Judge(room, rooms[i, j+1])){
+								st[gy, gx+1]= 1  ;
 							}
 						}
 					}
 
 					if(nx > ny) {
-						mm = ( nx+rc.Left +1) * 2+ 1 ;
-						nn = rc.Top * 2+1 ;
+						gx = ( nx+rc.Left +1) * 2+ 1 ;
+						gy = rc.Top * 2+1 ;
 						// Opens the outer wall where the corridor reaches the rc edge. Doors into
 						// the rooms are recorded and set only after all rooms are placed, since
 						// the wall redraw above would cover them.
-						st[nn-1, mm]= 0  ;
+						st[gy-1, gx]= 0  ;
 
-						nn = (ny+rc.Top) * 2+1 ;
-						yyhh.Add(new Point(mm,nn-1));
+						gy = (ny+rc.Top) * 2+1 ;
+						doors.Add(new Point(gx,gy-1));
 					} else  {
-						mm = (rc.Left)*2 +1;
-						nn = (ny+rc.Top+1)*2+1 ;
-						st[nn , mm-1]= 0  ;
+						gx = (rc.Left)*2 +1;
+						gy = (ny+rc.Top+1)*2+1 ;
+						st[gy , gx-1]= 0  ;
 						
-						mm = (nx+rc.Left)*2 +1;
-						yyhh.Add(new Point(mm-1,nn));
+						gx = (nx+rc.Left)*2 +1;
+						doors.Add(new Point(gx-1,gy));
 					}
 
-					if(--kk == 0){
+					if(--rest == 0){
 						break;
 					}
 				}
 			}
 
-			foreach(var cc in yyhh ){
-				st[cc.Y,cc.X]=2;
+			foreach(var door in doors ){
+				st[door.Y,door.X]=2;
 			}	
 			
 		}
@@ -1106,31 +1106,31 @@ namespace MakeMaze
 			// Grows walls from the border along pillar positions; each new wall joins one unused
 			// pillar, so the walls form a tree and the passages stay connected without loops.
 			for( ; ; ){
-				List<Tuple<int,int,int,int>> dajji = new List<Tuple<int, int, int, int>>();
+				List<Tuple<int,int,int,int>> cands = new List<Tuple<int, int, int, int>>();
 				for(j = 0 ;j < rc.Height+1 ;j ++){
 					for(i = 0 ;i < rc.Width+1 ;i ++){
 						if(rooms[j*2, i*2] == 1){
 							if(i != 0 &&  rooms[j*2, i*2-2] == 0 ){
-								dajji.Add(new Tuple<int, int, int, int>(i*2-1, j*2, i*2-2, j*2));
+								cands.Add(new Tuple<int, int, int, int>(i*2-1, j*2, i*2-2, j*2));
 							}
 							if(i != rc.Width &&  rooms[j*2, i*2+2] == 0 ){
-								dajji.Add(new Tuple<int, int, int, int>(i*2+1, j*2, i*2+2, j*2));
+								cands.Add(new Tuple<int, int, int, int>(i*2+1, j*2, i*2+2, j*2));
 							}
 							if(j != 0 && rooms[j*2-2, i*2] == 0  ){
-								dajji.Add(new Tuple<int, int, int, int>(i*2, j*2-1, i*2, j*2-2));
+								cands.Add(new Tuple<int, int, int, int>(i*2, j*2-1, i*2, j*2-2));
 							}
 							if(j != rc.Height && rooms[j*2+2, i*2] == 0  ){
-								dajji.Add(new Tuple<int, int, int, int>(i*2, j*2+1, i*2, j*2+2));
+								cands.Add(new Tuple<int, int, int, int>(i*2, j*2+1, i*2, j*2+2));
 							}	
 						}
 					}
 				}
-				if(dajji.Count == 0){
+				if(cands.Count == 0){
 					break ;
 				}
-				int where = rd.myNext() % dajji.Count ;
-				rooms[dajji[where].Item2, dajji[where].Item1 ] = 1 ;
-				rooms[dajji[where].Item4, dajji[where].Item3 ] = 1 ;
+				int where = rd.myNext() % cands.Count ;
+				rooms[cands[where].Item2, cands[where].Item1 ] = 1 ;
+				rooms[cands[where].Item4, cands[where].Item3 ] = 1 ;
 			}
 
 
@@ -1166,23 +1166,23 @@ namespace MakeMaze
 
 		// sikitsume 配置
 		public void Shikitsume(int[,] st ){
-			int i,j,k,l,nn ;
+			int i,j,k,l,block ;
 			
 			MersenneTwisterRandom.MersenneTwister rd = new MersenneTwisterRandom.MersenneTwister(st[0,0]);
 			
-			int[,] roo = new int[MAX_Y , MAX_X] ;
-			nn = 0 ;
+			int[,] blocks = new int[MAX_Y , MAX_X] ;
+			block = 0 ;
 			for(j=0 ;j < MAX_Y ;j +=2 ){
 				for(i=0 ;i <MAX_X ;i +=2 ){
-					nn++;
-					roo[j,i] = nn ;
-					roo[j,i+1] = nn ;
-					roo[j+1,i] = nn ;
-					roo[j+1,i+1] = nn ;
+					block++;
+					blocks[j,i] = block ;
+					blocks[j,i+1] = block ;
+					blocks[j+1,i] = block ;
+					blocks[j+1,i+1] = block ;
 					if((rd.myNext()&1) != 1){
 						int axx = rd.myNext()&1 ;
 						int ayy = rd.myNext()&1 ;
-						roo[j+ayy,i+axx]=nn+50 ;
+						blocks[j+ayy,i+axx]=block+50 ;
 					}
 				}
 			}
@@ -1192,21 +1192,21 @@ namespace MakeMaze
 				for(i = 0; i < MAX_X; i ++){
 					k = i*2+1 ;
 					l = j*2+1 ;
-					nn =roo[j,i] ;
+					block =blocks[j,i] ;
 					
-					if( j != 0 && Judge(nn , roo[j-1,i] , 0) ) {
+					if( j != 0 && Judge(block , blocks[j-1,i] , 0) ) {
 						st[(l-1), k] = (rd.myNext()&1) == 1 ? 1 : 2;
 					}
 					
-					if( j != MAX_Y-1 && Judge(nn , roo[j+1,i] ,0 ) ) {
+					if( j != MAX_Y-1 && Judge(block , blocks[j+1,i] ,0 ) ) {
 						st[(l+1), k] =(rd.myNext()&1) == 1 ? 1 : 2;
 					}
 					
-					if( i != 0 && Judge(nn , roo[j,i-1] ,0  ) ) {
+					if( i != 0 && Judge(block , blocks[j,i-1] ,0  ) ) {
 						st[l, (k-1)] = (rd.myNext()&1) == 1 ? 1 : 2;
 					}
 					
-					if( i != MAX_X-1 && Judge(nn , roo[j,i+1] ,0 )  ) {
+					if( i != MAX_X-1 && Judge(block , blocks[j,i+1] ,0 )  ) {
 						st[l, (k+1)] = (rd.myNext()&1) == 1 ? 1 : 2;
 					}
 				}
@@ -1224,14 +1224,14 @@ namespace MakeMaze
 			if(mode == 99)return ;
 			
 			int ny , pa;
-			int ksgk = 0 ;
+			int grpCount = 0 ;
 			bool flag;
-			List<int> jjyy = new List<int>();
+			List<int> lastVals = new List<int>();
 			for(  ; ;  ){
 				flag = true;  
 				// Group numbers must stay below MAX_SZ rooms per group, or group = value/MAX_SZ
 				// would mix groups.
-				pa = ksgk * MAX_SZ + 1;
+				pa = grpCount * MAX_SZ + 1;
 				for(  j = 0; j < MAX_Y; j ++){
 					for(   i = 0; i < MAX_X; i ++){
 						if(stg[j*2+1, i*2+1]==0){
@@ -1292,23 +1292,23 @@ namespace MakeMaze
 					if(ny == 0)break;
 					pa ++;
 				}
-				jjyy.Add(pa);
-				ksgk ++;
+				lastVals.Add(pa);
+				grpCount ++;
 			}
 
 			if(mode != 2)return;
 
 			List<Point> buf = new List<Point>();
-			foreach(int g in jjyy){
+			foreach(int g in lastVals){
 				for(int k=0 ;k<MAX_Y ;k++){
 					for(int l=0 ;l<MAX_X ;l++){
 						if(stg[k*2+1,l*2+1]==g){
 							buf.Add(new Point(l,k));
-							goto TTYY;
+							goto NEXTGROUP;
 						}
 					}
 				}
-				TTYY:
+				NEXTGROUP:
 					;
 			}
 
@@ -1320,9 +1320,9 @@ namespace MakeMaze
 			}
 
 		
-			ksgk = 0 ;
+			grpCount = 0 ;
 			foreach(Point k in buf){
-				stg[k.Y*2+1,k.X*2+1] = pa = ksgk * MAX_SZ + 1;
+				stg[k.Y*2+1,k.X*2+1] = pa = grpCount * MAX_SZ + 1;
 				for(  ; ;  ){
 					ny = 0;
 					for(   j = 0; j < MAX_Y; j ++){
@@ -1353,24 +1353,24 @@ namespace MakeMaze
 					pa ++;
 				}
 				
-				ksgk ++;
+				grpCount ++;
 			}
 		}
 
 		/// <summary>
 		/// Picks the boss room from the level: the low 4 bits choose one of 16 5x5 blocks, the next
-		/// bits pick the cell inside it. Example: lv=21 gives wiii=5, jj=1, so x=2*5+1=11 and
+		/// bits pick the cell inside it. Example: lv=21 gives idx=5, ofs=1, so x=2*5+1=11 and
 		/// y=2*5+0=10.
 		/// </summary>
 		public Point BossPoint(int _lv){
-			int[] k = {0,3,1,3,1,2,0,2,1,3,2,1,0,3,0,2} ;//x
-			int[] j = {0,2,3,3,0,2,1,0,2,1,3,1,3,0,2,1} ;//y
-			int d ;// y
-			int wiii = _lv&15;
-			int jj= _lv>>4 ;
-			int bossxx = k[wiii]*5+jj%5 ;
-			d= j[wiii]*5+jj/5%5 ;
-			return new Point(bossxx,d);
+			int[] bx = {0,3,1,3,1,2,0,2,1,3,2,1,0,3,0,2} ;//x
+			int[] by = {0,2,3,3,0,2,1,0,2,1,3,1,3,0,2,1} ;//y
+			int y ;
+			int idx = _lv&15;
+			int ofs= _lv>>4 ;
+			int x = bx[idx]*5+ofs%5 ;
+			y= by[idx]*5+ofs/5%5 ;
+			return new Point(x,y);
 			
 
 		}
@@ -1378,36 +1378,36 @@ namespace MakeMaze
 
 		//ゲートキーパー
 		public void MakeGateKeeper(int[,] _st, Point bp ){
-			List<int> boss_point = new List<int> ();
-			if(bp.Y < MAX_Y-4 )boss_point.Add(0);
-			if(bp.Y > 4 )boss_point.Add(1);
-			if(bp.X < MAX_X-4 )boss_point.Add(2);
-			if(bp.X > 4 )boss_point.Add(3);
+			List<int> dirs = new List<int> ();
+			if(bp.Y < MAX_Y-4 )dirs.Add(0);
+			if(bp.Y > 4 )dirs.Add(1);
+			if(bp.X < MAX_X-4 )dirs.Add(2);
+			if(bp.X > 4 )dirs.Add(3);
 			int brdY = bp.Y*2+1 ;
 			int brdX = bp.X*2+1 ;
 			MersenneTwisterRandom.MersenneTwister rd = new MersenneTwisterRandom.MersenneTwister(_st[0,0]);
-			int bfbf =boss_point[rd.myNext()%boss_point.Count()] ;
-			int aa ,bb ;
-			aa= bb = 0 ;
-			switch(bfbf){
+			int dir =dirs[rd.myNext()%dirs.Count()] ;
+			int dx ,dy ;
+			dx= dy = 0 ;
+			switch(dir){
 			case 0:
-				aa= 0 ; 
-				bb= 1 ;
+				dx= 0 ; 
+				dy= 1 ;
 				break;
 				
 			case 1:
-				aa= 0 ; 
-				bb= -1 ;
+				dx= 0 ; 
+				dy= -1 ;
 				break;	
 				
 			case 2:
-				aa= 1 ; 
-				bb= 0 ;
+				dx= 1 ; 
+				dy= 0 ;
 				break;
 				
 			case 3:
-				aa= -1 ; 
-				bb= 0 ;
+				dx= -1 ; 
+				dy= 0 ;
 				break;
 				
 			}
@@ -1415,12 +1415,12 @@ namespace MakeMaze
 			_st[brdY+1,brdX] =1 ;
 			_st[brdY,brdX+1] =1 ;
 			_st[brdY,brdX-1] =1 ;
-			_st[brdY+bb,brdX+aa] =2 ;
+			_st[brdY+dy,brdX+dx] =2 ;
 			
-			brdY += bb*2 ;
-			brdX += aa*2  ;
+			brdY += dy*2 ;
+			brdX += dx*2  ;
 			
-			if( aa == 0){
+			if( dx == 0){
 				_st[brdY,brdX+1] =1 ;
 				_st[brdY,brdX-1] =1 ;
 			}else{
@@ -1428,12 +1428,12 @@ namespace MakeMaze
 				_st[brdY-1,brdX] =1 ;
 			}
 			
-			_st[brdY+bb,brdX+aa] =2 ;
+			_st[brdY+dy,brdX+dx] =2 ;
 			
-			brdY += bb*2 ;
-			brdX += aa*2  ;
+			brdY += dy*2 ;
+			brdX += dx*2  ;
 			
-			if( aa == 0){
+			if( dx == 0){
 				_st[brdY,brdX+1] =1 ;
 				_st[brdY,brdX-1] =1 ;
 			}else{
@@ -1444,13 +1444,13 @@ namespace MakeMaze
 			
 			
 			
-			_st[brdY+bb,brdX+aa] =2 ;
+			_st[brdY+dy,brdX+dx] =2 ;
 			
-			brdY += bb*2 ;
-			brdX += aa*2  ;
+			brdY += dy*2 ;
+			brdX += dx*2  ;
 			
 			
-			if( aa == 0){
+			if( dx == 0){
 				_st[brdY,brdX+1] =1 ;
 				_st[brdY,brdX-1] =1 ;
 			}else{
@@ -1480,12 +1480,12 @@ namespace MakeMaze
 
 			// Level mod 13 picks the base pattern: 3 spiral tiling, 8 maze, 10 dug maze with
 			// rooms, otherwise random room blocks.
-			int nyr = _lv % 13 ;
-			switch(nyr){
+			int pattern = _lv % 13 ;
+			switch(pattern){
 					case 3 : 
 						k = rd.myNext()%3 ;
-						int hja = rd.myNext()%10 ;
-						Uzumaki(st,hja,new Rectangle(3+k,3+k,4+k,4+k),1 ) ;
+						int md = rd.myNext()%10 ;
+						Uzumaki(st,md,new Rectangle(3+k,3+k,4+k,4+k),1 ) ;
 						Tile(st,new Rectangle(3+k,3+k,5+k,5+k) );
 						
 						RandomOneRoom(st , MAX_X+MAX_Y);
@@ -1640,26 +1640,26 @@ namespace MakeMaze
 			int i, j;
 
 			Numbering(stg,0);
-			Dictionary<Point ,int> pbuf = new Dictionary<Point , int>();
+			Dictionary<Point ,int> pairs = new Dictionary<Point , int>();
 
 			for(j=0 ;j<MAX_Y ;j++){
 				for(i=0 ;i<MAX_X ;i++){
-					int _j,_i ;
+					int hi,lo ;
 					if(stg[j*2+1-1 , i*2+1]==2){
-						_i = Math.Min(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1-2,i*2+1]/MAX_SZ );
-						_j = Math.Max(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1-2,i*2+1]/MAX_SZ );
-						if(!pbuf.ContainsKey(new Point(_i,_j))) {
-							pbuf.Add(new Point(_i,_j),0);
+						lo = Math.Min(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1-2,i*2+1]/MAX_SZ );
+						hi = Math.Max(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1-2,i*2+1]/MAX_SZ );
+						if(!pairs.ContainsKey(new Point(lo,hi))) {
+							pairs.Add(new Point(lo,hi),0);
 						}else{
 							stg[j*2+1-1,i*2+1]=1;
 						}
 					}
 
 					if(stg[j*2+1,i*2+1-1]==2){
-						_i = Math.Min(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1,i*2+1-2]/MAX_SZ );
-						_j = Math.Max(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1,i*2+1-2]/MAX_SZ );
-						if(!pbuf.ContainsKey(new Point(_i,_j))) {
-							pbuf.Add(new Point(_i,_j),0);
+						lo = Math.Min(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1,i*2+1-2]/MAX_SZ );
+						hi = Math.Max(stg[j*2+1,i*2+1]/MAX_SZ,stg[j*2+1,i*2+1-2]/MAX_SZ );
+						if(!pairs.ContainsKey(new Point(lo,hi))) {
+							pairs.Add(new Point(lo,hi),0);
 						}else{
 							stg[j*2+1,i*2+1-1]=1;
 						}
@@ -1672,7 +1672,7 @@ namespace MakeMaze
 
 		public int[,] mode1(int _lv){
 
-			int c, c11, c22, r, s, rms, rmx, basis;
+			int c, w, h, r, s, px, py, hit;
 			int[,] st = new int[MAX_Y * 2 + 1, MAX_X * 2 + 1];
 			int[,] rooms = new int[MAX_Y , MAX_X ];
 			
@@ -1680,77 +1680,77 @@ namespace MakeMaze
 			
 			st[0,0] = _lv;
 			
-			int level = 0 ;
+			int retry = 0 ;
 			// First half of RM places up to 7x7 blocks without overlap; after 200 misses a block
 			// is allowed to overlap.
 			for (r = 0; r < RM/2; r ++){
 				//RMの半分
-				c11 = 1 + rd.myNext() % RS; //x
-				c22 = 1 + rd.myNext() % RS; //y
-				rms = rd.myNext() % (1 + MAX_X - c11);
-				rmx = rd.myNext() % (1 + MAX_Y - c22);
-				basis = 0;
-				for (s = 0; s < c22; s ++){
-					for (c = 0; c < c11; c ++){
-						if (rooms[s + rmx, c + rms] != 0){
-							basis ++;
-							goto br2;
+				w = 1 + rd.myNext() % RS; //x
+				h = 1 + rd.myNext() % RS; //y
+				px = rd.myNext() % (1 + MAX_X - w);
+				py = rd.myNext() % (1 + MAX_Y - h);
+				hit = 0;
+				for (s = 0; s < h; s ++){
+					for (c = 0; c < w; c ++){
+						if (rooms[s + py, c + px] != 0){
+							hit ++;
+							goto EXITFOR;
 						}
 					}
 				}
-			br2:
-				if(basis != 0){
-					level ++;
-					if (level < 200){
+			EXITFOR:
+				if(hit != 0){
+					retry ++;
+					if (retry < 200){
 						continue;
 					}
-					level = 0;
+					retry = 0;
 				}
-				for (s = 0; s < c22; s ++){
-					for (c = 0; c < c11; c ++){
-						rooms[s + rmx, c + rms] = r + 1;
+				for (s = 0; s < h; s ++){
+					for (c = 0; c < w; c ++){
+						rooms[s + py, c + px] = r + 1;
 					}
 				}
 			}
 			
 			
 			for ( ; r < RM; r ++){
-				c11 = 1 + rd.myNext() % (RS - 1);
-				c22 = 1 + rd.myNext() % (RS - 1);
-				rms = rd.myNext() % ( 1 + MAX_X - c11 );
-				rmx = rd.myNext() % (  1 + MAX_Y - c22 );
+				w = 1 + rd.myNext() % (RS - 1);
+				h = 1 + rd.myNext() % (RS - 1);
+				px = rd.myNext() % ( 1 + MAX_X - w );
+				py = rd.myNext() % (  1 + MAX_Y - h );
 
-				for (s = 0; s < c22; s ++){
-					for (c = 0; c < c11; c ++){
-						rooms[s + rmx, c + rms] = r + 1;
+				for (s = 0; s < h; s ++){
+					for (c = 0; c < w; c ++){
+						rooms[s + py, c + px] = r + 1;
 					}
 				}
 			}
 			
-			int c13 = 3 + rd.myNext() % 3;
+			int lines = 3 + rd.myNext() % 3;
 			
 			//ボス部屋の生成
-			for (r = 0; r < c13; r ++){
-				c11 = MAX_X / 2 * 3 + rd.myNext() % RS;
-				c22 = MAX_Y / 2 * 3 + rd.myNext() % RS;
-				c11 %= MAX_X;
-				c22 %= MAX_Y;
+			for (r = 0; r < lines; r ++){
+				w = MAX_X / 2 * 3 + rd.myNext() % RS;
+				h = MAX_Y / 2 * 3 + rd.myNext() % RS;
+				w %= MAX_X;
+				h %= MAX_Y;
 				
-				rms = rd.myNext() % (1 + MAX_X - c11);
-				rmx = rd.myNext() % (1 + MAX_Y - c22);
+				px = rd.myNext() % (1 + MAX_X - w);
+				py = rd.myNext() % (1 + MAX_Y - h);
 				
 				if ((r&1)==1){
-					c11=1;
-					rms=rd.myNext()%3*c13;
-					rms%=MAX_X ;
+					w=1;
+					px=rd.myNext()%3*lines;
+					px%=MAX_X ;
 				}else{
-					c22=1;
-					rmx=rd.myNext()%3*c13;
-					rmx%=MAX_Y ;
+					h=1;
+					py=rd.myNext()%3*lines;
+					py%=MAX_Y ;
 				}
-				for (s = 0; s < c22; s ++){
-					for (c = 0; c < c11; c ++){
-						rooms[s + rmx, c + rms] = RM;
+				for (s = 0; s < h; s ++){
+					for (c = 0; c < w; c ++){
+						rooms[s + py, c + px] = RM;
 					}
 				}
 			}
@@ -1811,36 +1811,36 @@ namespace MakeMaze
 			
 			st[0,0] = _sd;
 			
-			int h1, h2, c, e, bhb, w, r;
+			int h1, h2, c, e, areaval, w, r;
 			for (e = 0; e < MAX_Y; e ++){
 				for (c = 0; c < MAX_X; c ++){
 					conns[e, c] = 15;
 				}
 			}
 			
-			List<Tuple<int,int,int> > hj = new List<Tuple<int, int, int>>();
+			List<Tuple<int,int,int> > areas = new List<Tuple<int, int, int>>();
 
 			
-			bhb = 3;
+			areaval = 3;
 			rooms[0, 0] = 1;
 			c = 0;
-			while (c < bhb){
+			while (c < areaval){
 				w = rd.myNext() % 3 + 3;
 				e = rd.myNext() % (MAX_X - w);
 				h1 = rd.myNext() % (MAX_Y - w);
-				bool bak = false ;
+				bool hit = false ;
 				
 				for (r = h1; r < h1 + w; r ++){
 					for (h2 = e; h2 < e + w; h2 ++){
 						if (rooms[r, h2] != 0){
-							bak=true ;
+							hit=true ;
 							break;
 						}
 					}
-					if(bak)break ;
+					if(hit)break ;
 				}
-				if(!bak){
-					hj.Add(new Tuple<int ,int ,int>(w ,e ,h1));
+				if(!hit){
+					areas.Add(new Tuple<int ,int ,int>(w ,e ,h1));
 					c++ ;
 					for (r = h1; r < h1 + w; r ++){
 						for (h2 = e; h2 < e + w; h2 ++){
@@ -1854,17 +1854,17 @@ namespace MakeMaze
 			
 			while (mode2_find(rooms, conns , rd) != 0);
 			
-			foreach(var itt in hj ){
-				w = itt.Item1;
-				e = itt.Item2 ;
-				h1 = itt.Item3 ;
-				bhb = rooms[ h1, e];
-				int dd;
-				bool cc = true ;
-				int numeraik = 1 ;
+			foreach(var area in areas ){
+				w = area.Item1;
+				e = area.Item2 ;
+				h1 = area.Item3 ;
+				areaval = rooms[ h1, e];
+				int dir;
+				bool go = true ;
+				int no = 1 ;
 				
-				dd = rd.myNext() & 3;
-				switch(dd){
+				dir = rd.myNext() & 3;
+				switch(dir){
 				case 1 :
 					e += w - 1 ;
 					break;
@@ -1878,57 +1878,57 @@ namespace MakeMaze
 				default :
 					break;
 				}
-				while(cc){
-					rooms[h1, e] = numeraik++ ;
-					switch(dd){
+				while(go){
+					rooms[h1, e] = no++ ;
+					switch(dir){
 					case 0 : 
-						if(e != MAX_X && rooms[h1, e+1] == bhb){
+						if(e != MAX_X && rooms[h1, e+1] == areaval){
 							conns[h1, e] ^= 8 ;
 							e++ ;
 							conns[h1, e] ^= 4 ;
-						}else if(rooms[h1+1, e] == bhb){
-							dd++ ;
+						}else if(rooms[h1+1, e] == areaval){
+							dir++ ;
 						}else{
-							cc = false ;
+							go = false ;
 						}
 						break;
 					case 1:
-						if(h1 != MAX_Y && rooms[h1+1, e] == bhb){
+						if(h1 != MAX_Y && rooms[h1+1, e] == areaval){
 							conns[h1, e] ^= 2 ;
 							h1++ ;
 							conns[h1, e] ^= 1 ;
-						}else if(rooms[h1, e-1] == bhb){
-							dd++ ;
+						}else if(rooms[h1, e-1] == areaval){
+							dir++ ;
 						}else{
-							cc = false ;
+							go = false ;
 						}
 						break;
 					case 2:
-						if(e != 0 && rooms[h1, e-1] == bhb){
+						if(e != 0 && rooms[h1, e-1] == areaval){
 							conns[h1, e] ^= 4 ;
 							e-- ;
 							conns[h1, e] ^= 8 ;
-						}else if(rooms[h1-1, e] == bhb){
-							dd++ ;
+						}else if(rooms[h1-1, e] == areaval){
+							dir++ ;
 						}else{
-							cc = false ;
+							go = false ;
 						}
 						break;
 					case 3:
-						if(h1 != 0 && rooms[h1-1, e] == bhb){
+						if(h1 != 0 && rooms[h1-1, e] == areaval){
 							conns[h1, e] ^= 1 ;
 							h1-- ;
 							conns[h1, e] ^= 2 ;
-						}else if(rooms[h1, e+1] == bhb){
-							dd++ ;
+						}else if(rooms[h1, e+1] == areaval){
+							dir++ ;
 						}else{
-							cc = false ;
+							go = false ;
 						}
 						break;
 					default :
 						break;
 					}
-					dd &= 3 ;
+					dir &= 3 ;
 				}
 				
 			}
@@ -1958,61 +1958,59 @@ namespace MakeMaze
 		/// 0 means the grid is full.
 		/// </summary>
 		int mode2_find(int[,] rooms , int[,] conns , MersenneTwisterRandom.MersenneTwister rd) {
-			List<Tuple<int,int,int> > aa = new List<Tuple<int, int, int>>();
-			int cc,dd;
+			List<Tuple<int,int,int> > cand = new List<Tuple<int, int, int>>();
+			int n;
 	
 			
-			for(int eee= 0 ; eee<MAX_X ;eee++){
-				for(int ccc= 0 ;ccc<MAX_X ;ccc++){
-					if(rooms[eee,ccc]>0){
-						cc = ccc;
-						dd = eee ;
-						if( dd!=0  && rooms[dd-1,cc]==0){
-							aa.Add(new Tuple<int, int, int>(cc,dd,1));
+			for(int y= 0 ; y<MAX_X ;y++){
+				for(int x= 0 ;x<MAX_X ;x++){
+					if(rooms[y,x]>0){
+						if( y!=0  && rooms[y-1,x]==0){
+							cand.Add(new Tuple<int, int, int>(x,y,1));
 						}	
-						if( dd!=MAX_Y-1  && rooms[dd+1,cc]==0){
-							aa.Add(new Tuple<int, int, int>(cc,dd,2));
+						if( y!=MAX_Y-1  && rooms[y+1,x]==0){
+							cand.Add(new Tuple<int, int, int>(x,y,2));
 						}	
-						if( cc!=0  && rooms[dd,cc-1]==0){
-							aa.Add(new Tuple<int, int, int>(cc,dd,4));
+						if( x!=0  && rooms[y,x-1]==0){
+							cand.Add(new Tuple<int, int, int>(x,y,4));
 						}	
-						if( cc!=MAX_X-1  && rooms[dd,cc+1]==0){
-							aa.Add(new Tuple<int, int, int>(cc,dd,8));
+						if( x!=MAX_X-1  && rooms[y,x+1]==0){
+							cand.Add(new Tuple<int, int, int>(x,y,8));
 						}	
 
 					}
 					
 				}
 			}
-			if(aa.Count() == 0){
+			if(cand.Count() == 0){
 				return 0;
 			}
-			cc = rd.myNext()%aa.Count() ;
-			switch(aa[cc].Item3 ){
+			n = rd.myNext()%cand.Count() ;
+			switch(cand[n].Item3 ){
 				case 1 :
-					rooms[aa[cc].Item2-1,aa[cc].Item1] = rooms[aa[cc].Item2,aa[cc].Item1]+1 ;
-					conns[aa[cc].Item2,aa[cc].Item1]^=1 ;
-					conns[aa[cc].Item2-1,aa[cc].Item1]^=2 ;
+					rooms[cand[n].Item2-1,cand[n].Item1] = rooms[cand[n].Item2,cand[n].Item1]+1 ;
+					conns[cand[n].Item2,cand[n].Item1]^=1 ;
+					conns[cand[n].Item2-1,cand[n].Item1]^=2 ;
 					break;
 				case 2 :
-					rooms[aa[cc].Item2+1,aa[cc].Item1] = rooms[aa[cc].Item2,aa[cc].Item1]+1 ;
-					conns[aa[cc].Item2,aa[cc].Item1]^=2 ;
-					conns[aa[cc].Item2+1,aa[cc].Item1]^=1 ;
+					rooms[cand[n].Item2+1,cand[n].Item1] = rooms[cand[n].Item2,cand[n].Item1]+1 ;
+					conns[cand[n].Item2,cand[n].Item1]^=2 ;
+					conns[cand[n].Item2+1,cand[n].Item1]^=1 ;
 					break;
 				case 4 :
-					rooms[aa[cc].Item2,aa[cc].Item1-1] = rooms[aa[cc].Item2,aa[cc].Item1]+1 ;
-					conns[aa[cc].Item2,aa[cc].Item1]^=4 ;
-					conns[aa[cc].Item2,aa[cc].Item1-1]^=8 ;
+					rooms[cand[n].Item2,cand[n].Item1-1] = rooms[cand[n].Item2,cand[n].Item1]+1 ;
+					conns[cand[n].Item2,cand[n].Item1]^=4 ;
+					conns[cand[n].Item2,cand[n].Item1-1]^=8 ;
 					break;
 				case 8 :
-					rooms[aa[cc].Item2,aa[cc].Item1+1] = rooms[aa[cc].Item2,aa[cc].Item1]+1 ;
-					conns[aa[cc].Item2,aa[cc].Item1]^=8 ;
-					conns[aa[cc].Item2,aa[cc].Item1+1]^=4 ;
+					rooms[cand[n].Item2,cand[n].Item1+1] = rooms[cand[n].Item2,cand[n].Item1]+1 ;
+					conns[cand[n].Item2,cand[n].Item1]^=8 ;
+					conns[cand[n].Item2,cand[n].Item1+1]^=4 ;
 					break;
 				default : 
 					break;
 			}
-			return aa.Count() ;
+			return cand.Count() ;
 		}
 
 
@@ -2038,84 +2036,84 @@ namespace MakeMaze
 
 
 
-			int cc,dd,ee,ff,gg,hh,kk;
-			int amari = 0 ;
-			for(cc=0 ; cc<RM/2;){
-				ee = 1 + rd.myNext()%RS ; 
-				ff = 1 + rd.myNext()%RS ;
-				gg = rd.myNext()%(1+MAX_X-ee) ;
-				hh = rd.myNext()%(1+MAX_Y-ff) ;
+			int i,dd,w,h,px,py,kk;
+			int retry = 0 ;
+			for(i=0 ; i<RM/2;){
+				w = 1 + rd.myNext()%RS ; 
+				h = 1 + rd.myNext()%RS ;
+				px = rd.myNext()%(1+MAX_X-w) ;
+				py = rd.myNext()%(1+MAX_Y-h) ;
 				kk = 0 ;
-				for(dd= 0 ; dd<ff ;dd ++ ){
-					for(j= 0 ;j<ee ;j++ ){
-						if(rooms[dd+hh,j+gg]!=0 ){
+				for(dd= 0 ; dd<h ;dd ++ ){
+					for(j= 0 ;j<w ;j++ ){
+						if(rooms[dd+py,j+px]!=0 ){
 							kk++;
-							goto mokubarabasakiri;
+							goto EXITFOR;
 						}
 					}
 				}
 				
-				mokubarabasakiri : 
+				EXITFOR : 
 				if(kk != 0){
-					amari++ ;
-					if(amari < 200){
+					retry++ ;
+					if(retry < 200){
 						continue ;
 					}
-					amari=0 ;
+					retry=0 ;
 				}
 
-                for(dd =0 ; dd<ff ; dd ++){
-					for(j= 0 ; j<ee; j ++){
-						rooms[dd+hh,j+gg] = cc+1 ;
+                for(dd =0 ; dd<h ; dd ++){
+					for(j= 0 ; j<w; j ++){
+						rooms[dd+py,j+px] = i+1 ;
 					}
 				}
 
-				List<Point> pusu = new List<Point>();
+				List<Point> walls = new List<Point>();
 
-				for(j= 0 ;j<ee;j ++){
-					mzs[hh*2 , (j+gg)*2+1]  = 1 ;
-					Point ppf = new Point((j+gg)*2+1, hh*2);
-					if(ppf.Y!=0){
-						pusu.Add(ppf);
+				for(j= 0 ;j<w;j ++){
+					mzs[py*2 , (j+px)*2+1]  = 1 ;
+					Point p = new Point((j+px)*2+1, py*2);
+					if(p.Y!=0){
+						walls.Add(p);
 					}
-					mzs[(hh+ff)*2 , (j+gg)*2+1]  = 1 ;
+					mzs[(py+h)*2 , (j+px)*2+1]  = 1 ;
 					
-					ppf = new Point((j+gg)*2+1, (hh+ff)*2);
-					if(ppf.Y!=MAX_Y*2){
-						pusu.Add(ppf);
+					p = new Point((j+px)*2+1, (py+h)*2);
+					if(p.Y!=MAX_Y*2){
+						walls.Add(p);
 					}
 						
 				}
-				for(j= 0 ;j<ff;j ++){
-					mzs[(j+hh)*2+1 , gg*2  ]  = 1 ;
-					Point ppg= new Point(gg*2 , (j+hh)*2+1);
-					if(ppg.X!=0){
-						pusu.Add(ppg);
+				for(j= 0 ;j<h;j ++){
+					mzs[(j+py)*2+1 , px*2  ]  = 1 ;
+					Point p= new Point(px*2 , (j+py)*2+1);
+					if(p.X!=0){
+						walls.Add(p);
 					}
 
-					mzs[(j+hh)*2+1 , (gg+ee-1)*2+2  ]  = 1 ;
+					mzs[(j+py)*2+1 , (px+w-1)*2+2  ]  = 1 ;
 					
-					ppg= new Point((gg+ee-1)*2+2 , (j+hh)*2+1);
-					if(ppg.X!=MAX_X*2){
-						pusu.Add(ppg);
+					p= new Point((px+w-1)*2+2 , (j+py)*2+1);
+					if(p.X!=MAX_X*2){
+						walls.Add(p);
 					}
 					
 				}
 
-				// Integer division happens first, so this is pusu.Count/4 rounded down.
-				int num_re =(int)Math.Floor(0.8+pusu.Count /4 ) ;
+				// Integer division happens first, so this is walls.Count/4 rounded down.
+				int doors =(int)Math.Floor(0.8+walls.Count /4 ) ;
 
-				// Needs at least num_re different door candidates or the loop never ends.
-				for(kk=0 ;kk<num_re ; ){
-					int uis = rd.myNext()% pusu.Count ;
-					if(mzs[pusu[uis].Y,pusu[uis].X]!=2){
-						mzs[pusu[uis].Y,pusu[uis].X] = 2 ;
+				// walls needs at least doors different candidates or the loop never ends.
+				for(kk=0 ;kk<doors ; ){
+					int pick = rd.myNext()% walls.Count ;
+					if(mzs[walls[pick].Y,walls[pick].X]!=2){
+						mzs[walls[pick].Y,walls[pick].X] = 2 ;
 						kk++ ;
 					}
 				}
 				
-				cc++;
-				amari=0;
+				i++;
+				retry=0;
 			}
 
 
