@@ -99,11 +99,11 @@ namespace MZviewer003
         public void MakeGroupInfo()
         {
             ginf = new Dictionary<Tuple<int, int>, GRPInfo>();
-            for (int ax = 0; ax < labyrinth.Count; ax++)
+            for (int i = 0; i < labyrinth.Count; i++)
             {
-                Numbering(labyrinth[ax],99);
-                Numbering(labyrinth[ax],2);
-                MakeGroupInfoSub(labyrinth[ax], ax);
+                Numbering(labyrinth[i],99);
+                Numbering(labyrinth[i],2);
+                MakeGroupInfoSub(labyrinth[i], i);
             }
         }
 
@@ -114,25 +114,25 @@ namespace MZviewer003
         public CMaze(int lv)
         {
             int i;
-            var tp = calcu(lv);   // 適当
+            var lvSet = calcu(lv);   // 適当
 
             labyrinth = new List<int[,]>();
 
             // Offset of lv inside its group. For example, lv 12 gives (12-10)%3 = 2, so floors 10,
             // 11 and 12 are built and cur is floor 12.
-            int st = (lv - tp.Item2) % tp.Item1;
-            for (i = 0; i < tp.Item1; i++)
+            int choice = (lv - lvSet.Item2) % lvSet.Item1;
+            for (i = 0; i < lvSet.Item1; i++)
             {
-                labyrinth.Add(make1st(lv - st + i));
+                labyrinth.Add(make1st(lv - choice + i));
             }
-            start_lv = lv - st;
-            end_lv = lv - st + tp.Item1 - 1;
+            start_lv = lv - choice;
+            end_lv = lv - choice + lvSet.Item1 - 1;
 
             MakeGroupInfo();
             // For a single floor, the end point of each group gets one random door first. If that
             // still leaves several groups, the start point gets one. If even that fails, every
             // pair of touching groups gets one door.
-            if (tp.Item1 == 1)
+            if (lvSet.Item1 == 1)
             {
                 singleCorrect(labyrinth[0], 0);
                 if (ginf.Count != 1)
@@ -154,11 +154,11 @@ namespace MZviewer003
                 kaidan = new List<Tuple<int, System.Drawing.Point>>();
                 MultiCorrect();
                 Zero();
-                for (i = 0; i < tp.Item1; i++)
+                for (i = 0; i < lvSet.Item1; i++)
                 {
                     Numbering(labyrinth[i], 99);
-                    System.Drawing.Point ep = BossPoint(lv - st + i);
-                    System.Drawing.Point sp = BossPoint(lv - st + i - 1);
+                    System.Drawing.Point ep = BossPoint(lv - choice + i);
+                    System.Drawing.Point sp = BossPoint(lv - choice + i - 1);
                     labyrinth[i][ep.Y * 2 + 1, ep.X * 2 + 1] = 3;
                     labyrinth[i][sp.Y * 2 + 1, sp.X * 2 + 1] = 1;
                 }
@@ -167,15 +167,15 @@ namespace MZviewer003
                 // Otherwise the next-floor index would go out of range.
                 foreach (var x in kaidan)
                 {
-                    if (x.Item1 != tp.Item1-1)
+                    if (x.Item1 != lvSet.Item1-1)
                     {
                         labyrinth[x.Item1][x.Item2.Y, x.Item2.X] = 2;
                         labyrinth[x.Item1+1][x.Item2.Y, x.Item2.X] = 4;
                     }
                 }
             }
-            // st is in 0..count-1, so this is the floor of the requested level itself.
-            cur = labyrinth[st];
+            // choice is in 0..count-1, so this is the floor of the requested level itself.
+            cur = labyrinth[choice];
         }
 
         /// <summary>
@@ -191,16 +191,16 @@ namespace MZviewer003
             // Sized 5 because calcu never returns more than 5 floors.
             System.Drawing.Point[] s_points = new System.Drawing.Point[5];
             System.Drawing.Point[] e_points = new System.Drawing.Point[5];
-            int x = this.start_lv;
+            int lv = this.start_lv;
             for (i = 0; i < this.labyrinth.Count; i++)
             {
-                e_points[i] = this.BossPoint(x);
+                e_points[i] = this.BossPoint(lv);
                 // BossPoint returns cell coordinates, so they are converted to array indices here.
                 // Cell (3, 7) becomes [15, 7].
                 e_points[i] = new System.Drawing.Point(e_points[i].X * 2 + 1, e_points[i].Y * 2 + 1);
-                s_points[i] = this.BossPoint(x - 1);
+                s_points[i] = this.BossPoint(lv - 1);
                 s_points[i] = new System.Drawing.Point(s_points[i].X * 2 + 1, s_points[i].Y * 2 + 1);
-                x++;
+                lv++;
             }
 
             foreach (var q in this.ginf)
@@ -234,26 +234,26 @@ namespace MZviewer003
             this.MakeGroupInfo();
 
             this.kaidan = new List<Tuple<int, System.Drawing.Point>>();
-            foreach (var x1 in this.ginf)
+            foreach (var q in this.ginf)
             {
                 // The last floor has no floor below it to lead to.
-                if (x1.Value.floor != this.labyrinth.Count - 1)
+                if (q.Value.floor != this.labyrinth.Count - 1)
                 {
                     // A group is a stair candidate when its far end is at least MAX_X/4 = 5 steps
                     // from its start. Both ends must also lie more than 6 array indices (3 cells)
                     // from the boss and start points of this floor and the boss of the next one.
-                    if (x1.Value.end_val - x1.Value.start_val >= this.MAX_X / 4 &&
-                        !AroundPoint(e_points[x1.Value.floor], x1.Value.start, 6) &&
-                        !AroundPoint(e_points[x1.Value.floor + 1], x1.Value.start, 6) &&
-                        !AroundPoint(s_points[x1.Value.floor], x1.Value.start, 6) &&
+                    if (q.Value.end_val - q.Value.start_val >= this.MAX_X / 4 &&
+                        !AroundPoint(e_points[q.Value.floor], q.Value.start, 6) &&
+                        !AroundPoint(e_points[q.Value.floor + 1], q.Value.start, 6) &&
+                        !AroundPoint(s_points[q.Value.floor], q.Value.start, 6) &&
 
-                        !AroundPoint(e_points[x1.Value.floor], x1.Value.end, 6) &&
-                        !AroundPoint(e_points[x1.Value.floor + 1], x1.Value.end, 6) &&
-                        !AroundPoint(s_points[x1.Value.floor], x1.Value.end, 6))
+                        !AroundPoint(e_points[q.Value.floor], q.Value.end, 6) &&
+                        !AroundPoint(e_points[q.Value.floor + 1], q.Value.end, 6) &&
+                        !AroundPoint(s_points[q.Value.floor], q.Value.end, 6))
                     {
                         int d, f;
-                        d = labyrinth[x1.Value.floor + 1][x1.Value.start.Y, x1.Value.start.X] / MAX_SZ;
-                        f = labyrinth[x1.Value.floor + 1][x1.Value.end.Y, x1.Value.end.X] / MAX_SZ;
+                        d = labyrinth[q.Value.floor + 1][q.Value.start.Y, q.Value.start.X] / MAX_SZ;
+                        f = labyrinth[q.Value.floor + 1][q.Value.end.Y, q.Value.end.X] / MAX_SZ;
                         // The stair only pays off if the two points fall in different groups on
                         // the next floor. A stair then links those groups through this floor.
                         if (d != f)
@@ -261,10 +261,10 @@ namespace MZviewer003
                             // Tuple and Point compare by value. This test looks for an entry at
                             // the same point on the previous floor, which would put two stairs on
                             // one spot.
-                            if (!kaidan.Contains(new Tuple<int, System.Drawing.Point>(x1.Value.floor - 1, x1.Value.start)))
-                                kaidan.Add(new Tuple<int, System.Drawing.Point>(x1.Value.floor, x1.Value.start));
-                            if (!kaidan.Contains(new Tuple<int, System.Drawing.Point>(x1.Value.floor - 1, x1.Value.end)))
-                                kaidan.Add(new Tuple<int, System.Drawing.Point>(x1.Value.floor, x1.Value.end));
+                            if (!kaidan.Contains(new Tuple<int, System.Drawing.Point>(q.Value.floor - 1, q.Value.start)))
+                                kaidan.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.start));
+                            if (!kaidan.Contains(new Tuple<int, System.Drawing.Point>(q.Value.floor - 1, q.Value.end)))
+                                kaidan.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.end));
                         }
                     }
                 }
@@ -274,29 +274,29 @@ namespace MZviewer003
             // neighbour is also marked as reached.
             for (i = 0; i < this.labyrinth.Count; i++)
             {
-                Dictionary<int, int> zz;
-                int t, zzz, y, xx;
-                zz = new Dictionary<int, int>();
-                t = this.labyrinth[i][s_points[i].Y, s_points[i].X] / this.MAX_SZ;
-                zz.Add(t, 1);
+                Dictionary<int, int> reached;
+                int grp, other, y, xx;
+                reached = new Dictionary<int, int>();
+                grp = this.labyrinth[i][s_points[i].Y, s_points[i].X] / this.MAX_SZ;
+                reached.Add(grp, 1);
                 for (y = 0; y < this.MAX_Y; y++)
                 {
                     for (xx = 0; xx < this.MAX_X; xx++)
                     {
-                        t = this.labyrinth[i][y * 2 + 1, xx * 2 + 1] / this.MAX_SZ;
-                        if (!zz.ContainsKey(t))
+                        grp = this.labyrinth[i][y * 2 + 1, xx * 2 + 1] / this.MAX_SZ;
+                        if (!reached.ContainsKey(grp))
                         {
-                            zz.Add(t, 1);
-                            zzz = this.ConnectRoom(this.labyrinth[i], zz, t);
-                            if (zzz != -1)
+                            reached.Add(grp, 1);
+                            other = this.ConnectRoom(this.labyrinth[i], reached, grp);
+                            if (other != -1)
                             {
-                                if (!zz.ContainsKey(zzz))
-                                    zz.Add(zzz, 1);
+                                if (!reached.ContainsKey(other))
+                                    reached.Add(other, 1);
                             }
                         }
                     }
                 }
-                x++;
+                lv++;
             }
 
             // Repeat joining until each floor is one group, which means ginf has one entry per
@@ -310,29 +310,29 @@ namespace MZviewer003
                 if (++tryit >= 10) break;
                 for (i = 0; i < this.labyrinth.Count; i++)
                 {
-                    Dictionary<int, int> zz;
-                    int t, zzz, y, xx;
-                    zz = new Dictionary<int, int>();
-                    t = this.labyrinth[i][s_points[i].Y, s_points[i].X] / this.MAX_SZ;
-                    zz.Add(t, 1);
+                    Dictionary<int, int> reached;
+                    int grp, other, y, xx;
+                    reached = new Dictionary<int, int>();
+                    grp = this.labyrinth[i][s_points[i].Y, s_points[i].X] / this.MAX_SZ;
+                    reached.Add(grp, 1);
                     for (y = 0; y < this.MAX_Y; y++)
                     {
                         for (xx = 0; xx < this.MAX_X; xx++)
                         {
-                            t = this.labyrinth[i][y * 2 + 1, xx * 2 + 1] / this.MAX_SZ;
-                            if (!zz.ContainsKey(t))
+                            grp = this.labyrinth[i][y * 2 + 1, xx * 2 + 1] / this.MAX_SZ;
+                            if (!reached.ContainsKey(grp))
                             {
-                                zz.Add(t, 1);
-                                zzz = this.ConnectRoom(this.labyrinth[i], zz, t);
-                                if (zzz != -1)
+                                reached.Add(grp, 1);
+                                other = this.ConnectRoom(this.labyrinth[i], reached, grp);
+                                if (other != -1)
                                 {
-                                    if (!zz.ContainsKey(zzz))
-                                        zz.Add(zzz,1);
+                                    if (!reached.ContainsKey(other))
+                                        reached.Add(other,1);
                                 }
                             }
                         }
                     }
-                    x++;
+                    lv++;
                 }
             }
 
@@ -354,9 +354,8 @@ namespace MZviewer003
                 if (e_points[i].X != MAX_X * 2 - 1) checks.Add(new System.Drawing.Point(e_points[i].X + 1, e_points[i].Y));
                 if (e_points[i].Y != 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y - 1));
                 if (e_points[i].Y != MAX_Y * 2 - 1) checks.Add(new System.Drawing.Point(e_points[i].X, e_points[i].Y + 1));
-                // x is reused here as a list index. Its earlier use as a level counter is over.
-                x = mt.myNext() % checks.Count;
-                this.labyrinth[i][checks[x].Y, checks[x].X] = 2;
+                int pick = mt.myNext() % checks.Count;
+                this.labyrinth[i][checks[pick].Y, checks[pick].X] = 2;
             }
         }
 
@@ -371,31 +370,30 @@ namespace MZviewer003
             MersenneTwisterRandom.MersenneTwister mtr = new MersenneTwisterRandom.MersenneTwister(labyrinth[0][0, 0]);
             System.Drawing.Point[] s_points = new System.Drawing.Point[5];
             System.Drawing.Point[] e_points = new System.Drawing.Point[5];
-            int x = this.start_lv;
+            int lv = this.start_lv;
             for (i = 0; i < this.labyrinth.Count; i++)
             {
-                e_points[i] = this.BossPoint(x);
+                e_points[i] = this.BossPoint(lv);
                 e_points[i] = new System.Drawing.Point(e_points[i].X * 2 + 1, e_points[i].Y * 2 + 1);
-                s_points[i] = this.BossPoint(x - 1);
+                s_points[i] = this.BossPoint(lv - 1);
                 s_points[i] = new System.Drawing.Point(s_points[i].X * 2 + 1, s_points[i].Y * 2 + 1);
-                x++;
+                lv++;
             }
 
-            var od = new List<Tuple<int, System.Drawing.Point>>();
+            var cands = new List<Tuple<int, System.Drawing.Point>>();
 
             foreach (var q in ginf)
             {
                 System.Drawing.Point p = q.Value.start;
-                // px is the cell row and py is the cell column, despite the names. They guard the
-                // bounds for the up/down and left/right checks.
-                int px = (p.Y - 1) / 2, py = (p.X - 1) / 2;
+                // row and col guard the bounds for the up/down and left/right checks.
+                int row = (p.Y - 1) / 2, col = (p.X - 1) / 2;
                 int val = labyrinth[q.Value.floor][p.Y, p.X] / MAX_SZ;
                 pl = new List<System.Drawing.Point>();
                 int ct = 0;
                 // Starting ct at 1 on the last floor keeps its dead ends from being listed as
                 // stairs, since that floor has nothing below it.
                 if (q.Value.floor == labyrinth.Count - 1) ct = 1;
-                if (px != 0)
+                if (row != 0)
                 {
                     // up
                     if (labyrinth[q.Value.floor][p.Y - 1, p.X] == 1 &&
@@ -405,7 +403,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y - 1));
                     }
                 }
-                if (px != MAX_Y - 1)
+                if (row != MAX_Y - 1)
                 {
                     // down
                     if ( labyrinth[q.Value.floor][p.Y + 1, p.X] == 1 &&
@@ -415,7 +413,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y + 1));
                     }
                 }
-                if (py != 0)
+                if (col != 0)
                 {
                     // left
                     if (labyrinth[q.Value.floor][p.Y, p.X - 1] == 1 &&
@@ -425,7 +423,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X - 1, p.Y));
                     }
                 }
-                if (py != MAX_X - 1)
+                if (col != MAX_X - 1)
                 {
                     // right
                     if (labyrinth[q.Value.floor][p.Y, p.X + 1] == 1 &&
@@ -439,14 +437,14 @@ namespace MZviewer003
                 // being listed too. That allows at most one stair per group from the start check.
                 if (ct == 0)
                 {
-                    od.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.start));
+                    cands.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.start));
                     ct = 1;
                 }
 
                 p = q.Value.end;
-                px = (p.Y - 1) / 2; py = (p.X - 1) / 2;
+                row = (p.Y - 1) / 2; col = (p.X - 1) / 2;
                 val = labyrinth[q.Value.floor][p.Y, p.X] / MAX_SZ;
-                if (px != 0)
+                if (row != 0)
                 {
                     if (labyrinth[q.Value.floor][p.Y - 1, p.X] == 1 &&
                         labyrinth[q.Value.floor][p.Y - 2, p.X] / MAX_SZ != val)
@@ -455,7 +453,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y - 1));
                     }
                 }
-                if (px != MAX_Y - 1)
+                if (row != MAX_Y - 1)
                 {
                     if (labyrinth[q.Value.floor][p.Y + 1, p.X] == 1 &&
                         labyrinth[q.Value.floor][p.Y + 2, p.X] / MAX_SZ != val)
@@ -464,7 +462,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y + 1));
                     }
                 }
-                if (py != 0)
+                if (col != 0)
                 {
                     if (labyrinth[q.Value.floor][p.Y, p.X - 1] == 1 &&
                         labyrinth[q.Value.floor][p.Y, p.X - 2] / MAX_SZ != val)
@@ -473,7 +471,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X - 1, p.Y));
                     }
                 }
-                if (py != MAX_X - 1)
+                if (col != MAX_X - 1)
                 {
                     if (labyrinth[q.Value.floor][p.Y, p.X + 1] == 1 &&
                         labyrinth[q.Value.floor][p.Y, p.X + 2] / MAX_SZ != val)
@@ -484,7 +482,7 @@ namespace MZviewer003
                 }
                 if (ct == 0)
                 {
-                    od.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.end));
+                    cands.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.end));
                 }
                 else if (pl.Count != 0)
                 {
@@ -497,12 +495,12 @@ namespace MZviewer003
             foreach (var q in ginf)
             {
                 System.Drawing.Point p = q.Value.start;
-                int px = (p.Y - 1) / 2, py = (p.X - 1) / 2;
+                int row = (p.Y - 1) / 2, col = (p.X - 1) / 2;
                 int val = labyrinth[q.Value.floor][p.Y, p.X] / MAX_SZ;
                 pl = new List<System.Drawing.Point>();
                 int ct = 0;
                 if (q.Value.floor == labyrinth.Count - 1) ct = 1;
-                if (px != 0)
+                if (row != 0)
                 {
                     // up
                     if (labyrinth[q.Value.floor][p.Y - 1, p.X] == 1 &&
@@ -512,7 +510,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y - 1));
                     }
                 }
-                if (px != MAX_Y - 1)
+                if (row != MAX_Y - 1)
                 {
                     // down
                     if (labyrinth[q.Value.floor][p.Y + 1, p.X] == 1 &&
@@ -522,7 +520,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y + 1));
                     }
                 }
-                if (py != 0)
+                if (col != 0)
                 {
                     // left
                     if (labyrinth[q.Value.floor][p.Y, p.X - 1] == 1 &&
@@ -532,7 +530,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X - 1, p.Y));
                     }
                 }
-                if (py != MAX_X - 1)
+                if (col != MAX_X - 1)
                 {
                     // right
                     if (labyrinth[q.Value.floor][p.Y, p.X + 1] == 1 &&
@@ -544,14 +542,14 @@ namespace MZviewer003
                 }
                 if (ct == 0)
                 {
-                    od.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.start));
+                    cands.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.start));
                     ct = 1;
                 }
 
                 p = q.Value.end;
-                px = (p.Y - 1) / 2; py = (p.X - 1) / 2;
+                row = (p.Y - 1) / 2; col = (p.X - 1) / 2;
                 val = labyrinth[q.Value.floor][p.Y, p.X] / MAX_SZ;
-                if (px != 0)
+                if (row != 0)
                 {
                     if (labyrinth[q.Value.floor][p.Y - 1, p.X] == 1 &&
                         labyrinth[q.Value.floor][p.Y - 2, p.X] / MAX_SZ != val)
@@ -560,7 +558,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y - 1));
                     }
                 }
-                if (px != MAX_Y - 1)
+                if (row != MAX_Y - 1)
                 {
                     if (labyrinth[q.Value.floor][p.Y + 1, p.X] == 1 &&
                         labyrinth[q.Value.floor][p.Y + 2, p.X] / MAX_SZ != val)
@@ -569,7 +567,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X, p.Y + 1));
                     }
                 }
-                if (py != 0)
+                if (col != 0)
                 {
                     if (labyrinth[q.Value.floor][p.Y, p.X - 1] == 1 &&
                         labyrinth[q.Value.floor][p.Y, p.X - 2] / MAX_SZ != val)
@@ -578,7 +576,7 @@ namespace MZviewer003
                         pl.Add(new System.Drawing.Point(p.X - 1, p.Y));
                     }
                 }
-                if (py != MAX_X - 1)
+                if (col != MAX_X - 1)
                 {
                     if (labyrinth[q.Value.floor][p.Y, p.X + 1] == 1 &&
                         labyrinth[q.Value.floor][p.Y, p.X + 2] / MAX_SZ != val)
@@ -589,7 +587,7 @@ namespace MZviewer003
                 }
                 if (ct == 0)
                 {
-                    od.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.end));
+                    cands.Add(new Tuple<int, System.Drawing.Point>(q.Value.floor, q.Value.end));
                 }
                 else if (pl.Count != 0)
                 {
@@ -598,14 +596,14 @@ namespace MZviewer003
 
                 }
             }
-            foreach (var x3 in od)
+            foreach (var c in cands)
             {
                 // Range 2 in array indices is one cell. Stairs are not put right next to a boss or
                 // start point.
-                if (!AroundPoint(e_points[x3.Item1], x3.Item2, 2) &&
-                    !AroundPoint(e_points[x3.Item1 + 1], x3.Item2, 2) &&
-                    !AroundPoint(s_points[x3.Item1], x3.Item2, 2))
-                    kaidan.Add(x3);
+                if (!AroundPoint(e_points[c.Item1], c.Item2, 2) &&
+                    !AroundPoint(e_points[c.Item1 + 1], c.Item2, 2) &&
+                    !AroundPoint(s_points[c.Item1], c.Item2, 2))
+                    kaidan.Add(c);
             }
 
             
@@ -619,7 +617,7 @@ namespace MZviewer003
         public void Zero()
         {
             List<System.Drawing.Point> checks;
-            int x, xx, y;
+            int y, x, grp;
             MersenneTwisterRandom.MersenneTwister mt = new MersenneTwisterRandom.MersenneTwister(labyrinth[0][0, 0]);
             while (true)
             {
@@ -643,17 +641,17 @@ namespace MZviewer003
                     if (w.Value.cnt != MAX_SZ)
                     {
                         checks = new List<System.Drawing.Point>();
-                        y = w.Key.Item2;
-                        for (x = 0; x < MAX_Y; x++)
+                        grp = w.Key.Item2;
+                        for (y = 0; y < MAX_Y; y++)
                         {
-                            // xx starts at 1 because column 0 has no cell to its left.
-                            for (xx = 1; xx < MAX_X; xx++)
+                            // x starts at 1 because column 0 has no cell to its left.
+                            for (x = 1; x < MAX_X; x++)
                             {
-                                if (labyrinth[w.Value.floor][x * 2 + 1, xx * 2 + 1] / MAX_SZ == y)
+                                if (labyrinth[w.Value.floor][y * 2 + 1, x * 2 + 1] / MAX_SZ == grp)
                                 {
-                                    if (labyrinth[w.Value.floor][x * 2 + 1, xx * 2 + 1 - 1] == 1)
-                                        if (labyrinth[w.Value.floor][x * 2 + 1, xx * 2 + 1 - 2] / MAX_SZ != y)
-                                            checks.Add(new System.Drawing.Point(xx * 2 + 1 - 1, x * 2 + 1));
+                                    if (labyrinth[w.Value.floor][y * 2 + 1, x * 2 + 1 - 1] == 1)
+                                        if (labyrinth[w.Value.floor][y * 2 + 1, x * 2 + 1 - 2] / MAX_SZ != grp)
+                                            checks.Add(new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1));
                                 }
                             }
                         }
@@ -671,51 +669,51 @@ namespace MZviewer003
         }
         /// <summary>
         /// Opens one edge between the group and a neighbouring group, and returns that neighbour's
-        /// id, or -1 if there is none. A group not yet in zz is preferred over one already reached.
+        /// id, or -1 if there is none. A group not yet in reached is preferred over one already reached.
         /// Only the left and upper sides of each cell are checked. The edge is set to 2 whatever it
         /// held before.
         /// </summary>
-        public int ConnectRoom(int[,] st, Dictionary<int,int> zz, int group)
+        public int ConnectRoom(int[,] st, Dictionary<int,int> reached, int group)
         {
-            int x, y, hook;
-            List<Tuple<int, System.Drawing.Point>> hasha = new List<Tuple<int, System.Drawing.Point>>();
-            List<Tuple<int, System.Drawing.Point>> jyuryoku = new List<Tuple<int, System.Drawing.Point>>();
+            int x, y, grp;
+            List<Tuple<int, System.Drawing.Point>> toReached = new List<Tuple<int, System.Drawing.Point>>();
+            List<Tuple<int, System.Drawing.Point>> toNew = new List<Tuple<int, System.Drawing.Point>>();
             for (y = 0; y < MAX_Y; y++)
             {
                 for (x = 0; x < MAX_X; x++)
                 {
-                    hook = st[y * 2 + 1, x * 2 + 1] / MAX_SZ;
-                    if (group == hook)
+                    grp = st[y * 2 + 1, x * 2 + 1] / MAX_SZ;
+                    if (group == grp)
                     {
                         if (x != 0)
                         {
-                            hook = st[y * 2 + 1, (x - 1) * 2 + 1] / MAX_SZ;
+                            grp = st[y * 2 + 1, (x - 1) * 2 + 1] / MAX_SZ;
                             // Both sides in the same group need no edge; the upper side is still
                             // tested below.
-                            if (hook != group)
+                            if (grp != group)
                             {
-                                if (zz.ContainsKey(hook))
+                                if (reached.ContainsKey(grp))
                                 {
-                                    hasha.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
+                                    toReached.Add(new Tuple<int, System.Drawing.Point>(grp, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
                                 }
                                 else
                                 {
-                                    jyuryoku.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
+                                    toNew.Add(new Tuple<int, System.Drawing.Point>(grp, new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1)));
                                 }
                             }
                         }
                         if (y != 0)
                         {
-                            hook = st[(y - 1) * 2 + 1, x * 2 + 1] / MAX_SZ;
-                            if (hook != group)
+                            grp = st[(y - 1) * 2 + 1, x * 2 + 1] / MAX_SZ;
+                            if (grp != group)
                             {
-                                if (zz.ContainsKey(hook))
+                                if (reached.ContainsKey(grp))
                                 {
-                                    hasha.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1)));
+                                    toReached.Add(new Tuple<int, System.Drawing.Point>(grp, new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1)));
                                 }
                                 else
                                 {
-                                    jyuryoku.Add(new Tuple<int, System.Drawing.Point>(hook, new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1)));
+                                    toNew.Add(new Tuple<int, System.Drawing.Point>(grp, new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1)));
                                 }
                             }
                         }
@@ -724,15 +722,15 @@ namespace MZviewer003
             }
             // The first candidate in scan order is taken, not a random one. That keeps the result
             // the same for the same grid.
-            if (jyuryoku.Count != 0)
+            if (toNew.Count != 0)
             {
-                st[jyuryoku[0].Item2.Y, jyuryoku[0].Item2.X] = 2;
-                return jyuryoku[0].Item1;
+                st[toNew[0].Item2.Y, toNew[0].Item2.X] = 2;
+                return toNew[0].Item1;
             }
-            if (hasha.Count != 0)
+            if (toReached.Count != 0)
             {
-                st[hasha[0].Item2.Y, hasha[0].Item2.X] = 2;
-                return hasha[0].Item1;
+                st[toReached[0].Item2.Y, toReached[0].Item2.X] = 2;
+                return toReached[0].Item1;
             }
             return -1;
         }
@@ -759,32 +757,31 @@ namespace MZviewer003
         public void singleCorrect2(int[,] _st)
         {
             MersenneTwisterRandom.MersenneTwister mt = new MersenneTwisterRandom.MersenneTwister(_st[0, 0]);
-            // A local dictionary that hides the field of the same name. It is keyed by the pair
-            // (smaller id, larger id), so A|B and B|A land in one list.
-            Dictionary< Tuple<int,int>, List<System.Drawing.Point> > ginf = new Dictionary<Tuple<int, int>, List<System.Drawing.Point>>();
-            int x,y,r;
-            List<System.Drawing.Point> hikaku;
+            // Keyed by the pair (smaller id, larger id), so A|B and B|A land in one list.
+            Dictionary< Tuple<int,int>, List<System.Drawing.Point> > walls = new Dictionary<Tuple<int, int>, List<System.Drawing.Point>>();
+            int x,y,grp;
+            List<System.Drawing.Point> list;
             for (y = 0; y < MAX_Y; y++)
             {
                 for (x = 0; x < MAX_X; x++)
                 {
-                    r = _st[y * 2 + 1, x * 2 + 1] / MAX_SZ;
+                    grp = _st[y * 2 + 1, x * 2 + 1] / MAX_SZ;
                     if (x != 0)
                     {
                         if (_st[y * 2 + 1, x * 2 + 1 - 1] == 1)
                         {
-                            int siro = _st[y * 2 + 1, (x - 1) * 2 + 1] / MAX_SZ;
-                            if (r != siro)
+                            int other = _st[y * 2 + 1, (x - 1) * 2 + 1] / MAX_SZ;
+                            if (grp != other)
                             {
-                                Tuple<int, int> kuro = new Tuple<int, int>(Math.Min(r, siro), Math.Max(r, siro));
-                                if (ginf.ContainsKey(kuro))
+                                Tuple<int, int> pair = new Tuple<int, int>(Math.Min(grp, other), Math.Max(grp, other));
+                                if (walls.ContainsKey(pair))
                                 {
-                                    ginf[kuro].Add(new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1));
+                                    walls[pair].Add(new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1));
                                 }
                                 else
                                 {
-                                    hikaku = new List<System.Drawing.Point>() { new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1) };
-                                    ginf.Add(kuro, hikaku);
+                                    list = new List<System.Drawing.Point>() { new System.Drawing.Point(x * 2 + 1 - 1, y * 2 + 1) };
+                                    walls.Add(pair, list);
                                 }
                             }
                         }
@@ -793,31 +790,31 @@ namespace MZviewer003
                     {
                         if (_st[y * 2 + 1 - 1, x * 2 + 1] == 1)
                         {
-                            int siro = _st[(y - 1) * 2 + 1, x * 2 + 1] / MAX_SZ;
-                            if (r != siro)
+                            int other = _st[(y - 1) * 2 + 1, x * 2 + 1] / MAX_SZ;
+                            if (grp != other)
                             {
-                                Tuple<int, int> kuro = new Tuple<int, int>(Math.Min(r, siro), Math.Max(r, siro));
-                                if (ginf.ContainsKey(kuro))
+                                Tuple<int, int> pair = new Tuple<int, int>(Math.Min(grp, other), Math.Max(grp, other));
+                                if (walls.ContainsKey(pair))
                                 {
-                                    ginf[kuro].Add(new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1));
+                                    walls[pair].Add(new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1));
                                 }
                                 else
                                 {
-                                    hikaku = new List<System.Drawing.Point>() { new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1) };
-                                    ginf.Add(kuro, hikaku);
+                                    list = new List<System.Drawing.Point>() { new System.Drawing.Point(x * 2 + 1, y * 2 + 1 - 1) };
+                                    walls.Add(pair, list);
                                 }
                             }
                         }
                     }
                 }
             }
-            foreach (var q in ginf)
+            foreach (var q in walls)
             {
-                System.Drawing.Point gomibako;
+                System.Drawing.Point door;
                 // Each list holds at least one point, because a pair is only added together with
                 // its first point.
-                gomibako = q.Value[mt.myNext() % q.Value.Count];
-                _st[gomibako.Y, gomibako.X] = 2;
+                door = q.Value[mt.myNext() % q.Value.Count];
+                _st[door.Y, door.X] = 2;
             }
 
         }
@@ -833,29 +830,29 @@ namespace MZviewer003
             {
                 System.Drawing.Point wkp;
                 wkp = q.Value.start;
-                int val, val1, val2, val3, val4;
+                int above, below, left, right, cell;
                 if (cmc == 0) wkp = q.Value.end;
-                val4 = _st[wkp.Y, wkp.X];
+                cell = _st[wkp.Y, wkp.X];
                 // -1 marks a side outside the grid. No cell value is negative after Numbering, so
                 // the marker cannot match a real value.
-                val3 = val2 = val1 = val = -1;
+                right = left = below = above = -1;
                 if (wkp.Y != 1)
-                    val = _st[wkp.Y - 2, wkp.X];
+                    above = _st[wkp.Y - 2, wkp.X];
                 if (wkp.Y != MAX_Y * 2 - 1)
-                    val1 = _st[wkp.Y + 2, wkp.X];
+                    below = _st[wkp.Y + 2, wkp.X];
                 if (wkp.X != 1)
-                    val2 = _st[wkp.Y, wkp.X - 2];
+                    left = _st[wkp.Y, wkp.X - 2];
                 if (wkp.X != MAX_X * 2 - 1)
-                    val3 = _st[wkp.Y, wkp.X + 2];
-                List<System.Drawing.Point> a = new List<System.Drawing.Point>();
-                if (val != -1 && val4/MAX_SZ != val/MAX_SZ)
-                    a.Add(new System.Drawing.Point(wkp.X,wkp.Y - 1));
-                if (val1 != -1 && val4/MAX_SZ != val1 / MAX_SZ) a.Add(new System.Drawing.Point(wkp.X,wkp.Y + 1));
-                if (val2 != -1 && val4/MAX_SZ != val2 / MAX_SZ) a.Add(new System.Drawing.Point(wkp.X - 1,wkp.Y));
-                if (val3 != -1 && val4/MAX_SZ != val3 / MAX_SZ) a.Add(new System.Drawing.Point(wkp.X + 1,wkp.Y));
-                if (a.Count != 0) {
-                    int ax = mt.myNext() % a.Count;
-                    _st[a[ax].Y, a[ax].X] = 2;
+                    right = _st[wkp.Y, wkp.X + 2];
+                List<System.Drawing.Point> doors = new List<System.Drawing.Point>();
+                if (above != -1 && cell/MAX_SZ != above/MAX_SZ)
+                    doors.Add(new System.Drawing.Point(wkp.X,wkp.Y - 1));
+                if (below != -1 && cell/MAX_SZ != below / MAX_SZ) doors.Add(new System.Drawing.Point(wkp.X,wkp.Y + 1));
+                if (left != -1 && cell/MAX_SZ != left / MAX_SZ) doors.Add(new System.Drawing.Point(wkp.X - 1,wkp.Y));
+                if (right != -1 && cell/MAX_SZ != right / MAX_SZ) doors.Add(new System.Drawing.Point(wkp.X + 1,wkp.Y));
+                if (doors.Count != 0) {
+                    int pick = mt.myNext() % doors.Count;
+                    _st[doors[pick].Y, doors[pick].X] = 2;
                 }
             }
             // Refreshes ginf so the caller's "still more than one group" test sees these doors.
@@ -1136,27 +1133,27 @@ namespace MZviewer003
             }
             j = 1;
             i = MAX_SZ;
-            bool isRHook;
-            isRHook = (mt.myNext() & 1) == 1;
+            bool turnLeft;
+            turnLeft = (mt.myNext() & 1) == 1;
             // At most MAX_SZ growth steps. The loop ends early once no cell of the work grid is
             // still 0.
             while (i != 0)
             {
                 i--;
-                if (isRHook)
+                if (turnLeft)
                     roteto_L(work_rooms, j);
                 else
                     roteto_R(work_rooms, j);
                 j++;
-                int iy = 0;
+                int empty = 0;
                 for (y = 0; y < _rct.Height; y++)
                 {
                     for (xx = 0; xx < _rct.Width; xx++)
                     {
-                        if (work_rooms[y,xx] == 0) iy++;
+                        if (work_rooms[y,xx] == 0) empty++;
                     }
                 }
-                if (iy == 0) break;
+                if (empty == 0) break;
             }
             // kabe
             for (y = 0; y < _rct.Height; y++)
@@ -1204,30 +1201,29 @@ namespace MZviewer003
         {
             if (rc.Top + rc.Height > MAX_Y) return;
             if (rc.Left + rc.Width > MAX_X) return;
-            int[,] st_fine = new int[rc.Height * 2 + 1, rc.Width * 2 + 1];
-            int x, y;
-            for (x = 0; x < rc.Height; x++)
+            int[,] cpyst = new int[rc.Height * 2 + 1, rc.Width * 2 + 1];
+            int y, x;
+            for (y = 0; y < rc.Height; y++)
             {
-                for (y = 0; y < rc.Width; y++)
+                for (x = 0; x < rc.Width; x++)
                 {
-                    st_fine[x * 2 + 1, y * 2 + 1 + 1] = st[(x + rc.Top) * 2 + 1, (y + rc.Left) * 2 + 1 + 1];
-                    st_fine[x * 2 + 1, y * 2 + 1 - 1] = st[(x + rc.Top) * 2 + 1, (y + rc.Left) * 2 + 1 - 1];
-                    st_fine[x * 2 + 1 + 1, y * 2 + 1] = st[(x + rc.Top) * 2 + 1 + 1, (y + rc.Left) * 2 + 1];
-                    st_fine[x * 2 + 1 - 1, y * 2 + 1] = st[(x + rc.Top) * 2 + 1 - 1, (y + rc.Left) * 2 + 1];
+                    cpyst[y * 2 + 1, x * 2 + 1 + 1] = st[(y + rc.Top) * 2 + 1, (x + rc.Left) * 2 + 1 + 1];
+                    cpyst[y * 2 + 1, x * 2 + 1 - 1] = st[(y + rc.Top) * 2 + 1, (x + rc.Left) * 2 + 1 - 1];
+                    cpyst[y * 2 + 1 + 1, x * 2 + 1] = st[(y + rc.Top) * 2 + 1 + 1, (x + rc.Left) * 2 + 1];
+                    cpyst[y * 2 + 1 - 1, x * 2 + 1] = st[(y + rc.Top) * 2 + 1 - 1, (x + rc.Left) * 2 + 1];
                 }
             }
             int yy, xx;
-            // maxx is the row count and maxy the column count, despite the names. For a 41x41
-            // array both are 20.
-            int maxx = st.GetLength(0)/2, maxy = st.GetLength(1)/2;
-            for (yy = 0; yy < maxx; yy++)
+            // For a 41x41 array both are 20.
+            int rows = st.GetLength(0)/2, cols = st.GetLength(1)/2;
+            for (yy = 0; yy < rows; yy++)
             {
-                for (xx = 0; xx < maxy; xx++)
+                for (xx = 0; xx < cols; xx++)
                 {
-                    st[yy * 2 + 1, xx * 2 + 1 + 1] = st_fine[(yy % rc.Height) * 2 + 1 , (xx % rc.Width) * 2 + 1 + 1];
-                    st[yy * 2 + 1, xx * 2 + 1 - 1] = st_fine[(yy % rc.Height) * 2 + 1 , (xx % rc.Width) * 2 + 1 - 1];
-                    st[yy * 2 + 1 + 1, xx * 2 + 1] = st_fine[(yy % rc.Height) * 2 + 1 + 1, (xx % rc.Width) * 2 + 1];
-                    st[yy * 2 + 1 - 1, xx * 2 + 1] = st_fine[(yy % rc.Height) * 2 + 1 - 1, (xx % rc.Width) * 2 + 1];
+                    st[yy * 2 + 1, xx * 2 + 1 + 1] = cpyst[(yy % rc.Height) * 2 + 1 , (xx % rc.Width) * 2 + 1 + 1];
+                    st[yy * 2 + 1, xx * 2 + 1 - 1] = cpyst[(yy % rc.Height) * 2 + 1 , (xx % rc.Width) * 2 + 1 - 1];
+                    st[yy * 2 + 1 + 1, xx * 2 + 1] = cpyst[(yy % rc.Height) * 2 + 1 + 1, (xx % rc.Width) * 2 + 1];
+                    st[yy * 2 + 1 - 1, xx * 2 + 1] = cpyst[(yy % rc.Height) * 2 + 1 - 1, (xx % rc.Width) * 2 + 1];
                 }
             }
         }
@@ -1240,19 +1236,19 @@ namespace MZviewer003
         {
             int x, y;
             int[,] work = new int[rc.Height, rc.Width];
-            int rakno = 0;
+            int ring = 0;
             // set1
             for (x = 0; x < rc.Width; x++)
             {
-                work[0, x] = rakno + 1;
-                work[rc.Height - 1, x] = rakno + 1;
+                work[0, x] = ring + 1;
+                work[rc.Height - 1, x] = ring + 1;
             }
             for (y = 0; y < rc.Height; y++)
             {
-                work[y, 0] = rakno + 1;
-                work[y, rc.Width - 1] = rakno + 1;
+                work[y, 0] = ring + 1;
+                work[y, rc.Width - 1] = ring + 1;
             }
-            rakno++;
+            ring++;
             // Breadth-first numbering from the border inward. For a 5x5 rectangle the rings are
             // numbered 1, 2 and 3.
             while (true)
@@ -1271,32 +1267,31 @@ namespace MZviewer003
                 {
                     for (x = 0; x < rc.Width; x++)
                     {
-                        if (work[y, x] == rakno)
+                        if (work[y, x] == ring)
                         {
-                            if (y != 0 && work[y - 1, x] == 0) work[y - 1, x] = rakno + 1;
-                            if (y != rc.Height - 1 && work[y + 1, x] == 0) work[y + 1, x] = rakno + 1;
-                            if (x != 0 && work[y, x - 1] == 0) work[y, x - 1] = rakno + 1;
-                            if (x != rc.Width - 1 && work[y, x + 1] == 0) work[y, x + 1] = rakno + 1;
+                            if (y != 0 && work[y - 1, x] == 0) work[y - 1, x] = ring + 1;
+                            if (y != rc.Height - 1 && work[y + 1, x] == 0) work[y + 1, x] = ring + 1;
+                            if (x != 0 && work[y, x - 1] == 0) work[y, x - 1] = ring + 1;
+                            if (x != rc.Width - 1 && work[y, x + 1] == 0) work[y, x + 1] = ring + 1;
                         }
                     }
                 }
-                rakno++;
+                ring++;
             }
             for (y = 0; y < rc.Height; y++)
             {
                 for (x = 0; x < rc.Width; x++)
                 {
-                    // y_ is the column index and x_ is the row index, despite the names.
-                    int y_ = (x + rc.Left) * 2 + 1;
-                    int x_ = (y + rc.Top) * 2 + 1;
-                    if (y == 0 || Judge(work[y - 1, x], work[y, x], 0) ) st[x_ - 1, y_] = 1;
-                    else st[x_ - 1, y_] = 0;
-                    if (y == rc.Height - 1 || Judge(work[y + 1, x], work[y, x], 0)) st[x_ + 1, y_] = 1;
-                    else st[x_ + 1, y_] = 0;
-                    if (x == 0 || Judge(work[y, x-1], work[y, x], 0)) st[x_, y_ - 1] = 1;
-                    else st[x_, y_ - 1] = 0;
-                    if (x == rc.Width - 1 || Judge(work[y, x + 1], work[y, x], 0)) st[x_, y_ + 1] = 1;
-                    else st[x_, y_ + 1] = 0;
+                    int gx = (x + rc.Left) * 2 + 1;
+                    int gy = (y + rc.Top) * 2 + 1;
+                    if (y == 0 || Judge(work[y - 1, x], work[y, x], 0) ) st[gy - 1, gx] = 1;
+                    else st[gy - 1, gx] = 0;
+                    if (y == rc.Height - 1 || Judge(work[y + 1, x], work[y, x], 0)) st[gy + 1, gx] = 1;
+                    else st[gy + 1, gx] = 0;
+                    if (x == 0 || Judge(work[y, x-1], work[y, x], 0)) st[gy, gx - 1] = 1;
+                    else st[gy, gx - 1] = 0;
+                    if (x == rc.Width - 1 || Judge(work[y, x + 1], work[y, x], 0)) st[gy, gx + 1] = 1;
+                    else st[gy, gx + 1] = 0;
                 }
             }
             return;
@@ -1312,7 +1307,7 @@ namespace MZviewer003
             MersenneTwisterRandom.MersenneTwister mt = new MersenneTwisterRandom.MersenneTwister(st[0,0]);
             int[,] rooms = new int[rc.Height,rc.Width];
             int y, i, x, x0, y0, right, down;
-            int rightrand, xx_, yy_, room;
+            int rest, xx_, yy_, room;
             for (y = 0; y < rc.Height; y++)
             {
                 for (x = 0; x < rc.Width; x++)
@@ -1342,11 +1337,11 @@ namespace MZviewer003
                 st[yy_, xx_ + 1] = 1;
             }
 
-            List<System.Drawing.Point> anas = new List<System.Drawing.Point>();
+            List<System.Drawing.Point> doors = new List<System.Drawing.Point>();
             
             // Rooms get values 13, 12, 11 and their corridors 93, 92, 91. With Judge's default of
             // 5, a room is walled from its corridor and from the empty space.
-            rightrand = 3;   // 微小部屋の数を3のまま固定
+            rest = 3;   // 微小部屋の数を3のまま固定
 
             int cnt = 0;
             while (true)
@@ -1377,11 +1372,11 @@ namespace MZviewer003
                         {
                             hit2 = true;
                             cnt += 1;
-                            goto nya2;
+                            goto EXITFOR;
                         }
                     }
                 }
-                nya2:
+                EXITFOR:
                 if (!hit2)
                 {
                     hit2 = false;
@@ -1417,21 +1412,21 @@ namespace MZviewer003
                         {
                             for (x = 0; x < right; x++)
                             {
-                                rooms[y0 + y, x0 + x] = 10 + rightrand;
+                                rooms[y0 + y, x0 + x] = 10 + rest;
                             }
                         }
                         if (x0 > y0)
                         {
                             for (i = y0 - 1; i != -1; i--)
                             {
-                                rooms[i, x0 + 1] = 90 + rightrand;
+                                rooms[i, x0 + 1] = 90 + rest;
                             }
                         }
                         else
                         {
                             for (i = x0 - 1; i != -1; i--)
                             {
-                                rooms[y0 + 1, i] = 90 + rightrand;
+                                rooms[y0 + 1, i] = 90 + rest;
                             }
                         }
                         for (y = 0; y < rc.Height; y++)
@@ -1457,7 +1452,7 @@ namespace MZviewer003
                             // The door between the corridor and the room is only recorded here. It
                             // is written after all rooms are placed, so a later wall pass cannot
                             // overwrite it.
-                            anas.Add(new System.Drawing.Point(xx_, yy_ - 1));
+                            doors.Add(new System.Drawing.Point(xx_, yy_ - 1));
                         }
                         else
                         {
@@ -1465,15 +1460,15 @@ namespace MZviewer003
                             yy_ = (y0 + rc.Top+1) * 2 + 1;
                             st[yy_, xx_ - 1] = 0;
                             xx_ = (x0 + rc.Left) * 2 + 1;
-                            anas.Add(new System.Drawing.Point(xx_ - 1, yy_));
+                            doors.Add(new System.Drawing.Point(xx_ - 1, yy_));
                         }
-                        if (--rightrand == 0) break;
+                        if (--rest == 0) break;
                     }
                 }
             }
-            foreach (var hurry in anas)
+            foreach (var door in doors)
             {
-                st[hurry.Y, hurry.X] = 2;
+                st[door.Y, door.X] = 2;
             }
         }
 
@@ -1504,7 +1499,7 @@ namespace MZviewer003
             }
             while (true)
             {
-                var crackar = new List< Tuple<int,int,int,int> >();
+                var cands = new List< Tuple<int,int,int,int> >();
 
                 for (y = 0; y < rc.Height+1; y++)
                 {
@@ -1517,38 +1512,38 @@ namespace MZviewer003
                             {
                                 if (mazeto[y * 2, x * 2 - 2] == 0)
                                 {
-                                    crackar.Add(new Tuple<int, int, int, int>(x * 2 - 1, y * 2, x * 2 - 2, y * 2));
+                                    cands.Add(new Tuple<int, int, int, int>(x * 2 - 1, y * 2, x * 2 - 2, y * 2));
                                 }
                             }
                             if (x != rc.Width)
                             {
                                 if (mazeto[y * 2, x * 2 + 2] == 0)
                                 {
-                                    crackar.Add(new Tuple<int, int, int, int>(x * 2 + 1 , y * 2, x * 2 + 2, y * 2));
+                                    cands.Add(new Tuple<int, int, int, int>(x * 2 + 1 , y * 2, x * 2 + 2, y * 2));
                                 }
                             }
                             if (y != 0)
                             {
                                 if (mazeto[y * 2 - 2, x * 2] == 0)
                                 {
-                                    crackar.Add(new Tuple<int, int, int, int>(x * 2, y * 2 - 1, x * 2, y * 2 - 2));
+                                    cands.Add(new Tuple<int, int, int, int>(x * 2, y * 2 - 1, x * 2, y * 2 - 2));
                                 }
                             }
                             if (y != rc.Height)
                             {
                                 if (mazeto[y * 2 + 2, x * 2] == 0)
                                 {
-                                    crackar.Add(new Tuple<int, int, int, int>(x * 2 , y * 2 + 1, x * 2, y * 2 + 2));
+                                    cands.Add(new Tuple<int, int, int, int>(x * 2 , y * 2 + 1, x * 2, y * 2 + 2));
                                 }
                             }
                         }
                     }
                 }
                 // The loop stops once no post has an unjoined neighbour.
-                if (crackar.Count == 0) break;
-                int z = mt.myNext() % crackar.Count;
-                mazeto[crackar[z].Item2, crackar[z].Item1] = 1;
-                mazeto[crackar[z].Item4, crackar[z].Item3] = 1;
+                if (cands.Count == 0) break;
+                int z = mt.myNext() % cands.Count;
+                mazeto[cands[z].Item2, cands[z].Item1] = 1;
+                mazeto[cands[z].Item4, cands[z].Item3] = 1;
             }
             // Forces the maze's outer ring to walls before copying, so the region is closed off
             // from the rest of the floor.
@@ -1582,23 +1577,23 @@ namespace MZviewer003
         public void Shikitsume(int[,] st)
         {
             int x, y, xx, yy;
-            int[,] brark = new int[MAX_Y, MAX_X];
-            int broken = 0;
+            int[,] blocks = new int[MAX_Y, MAX_X];
+            int block = 0;
             MersenneTwisterRandom.MersenneTwister mt = new MersenneTwisterRandom.MersenneTwister(st[0,0]);
             for (y = 0; y < MAX_Y; y+=2)
             {
                 for (x = 0; x < MAX_X; x+=2)
                 {
-                    broken++;
-                    brark[y    , x    ] = broken;
-                    brark[y    , x + 1] = broken;
-                    brark[y + 1, x    ] = broken;
-                    brark[y + 1, x + 1] = broken;
+                    block++;
+                    blocks[y    , x    ] = block;
+                    blocks[y    , x + 1] = block;
+                    blocks[y + 1, x    ] = block;
+                    blocks[y + 1, x + 1] = block;
                     if ((mt.myNext() & 1) != 1)
                     {
                         xx = mt.myNext() & 1;
                         yy = mt.myNext() & 1;
-                        brark[y + yy, x + xx] = broken + 50;
+                        blocks[y + yy, x + xx] = block + 50;
                     }
                 }
             }
@@ -1608,11 +1603,11 @@ namespace MZviewer003
                 {
                     xx = x * 2 + 1;
                     yy = y * 2 + 1;
-                    broken = brark[y, x];
-                    if (y != 0         && Judge(broken,brark[y - 1, x ],0)) st[yy - 1, xx    ] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 上
-                    if (y != MAX_Y - 1 && Judge(broken,brark[y + 1, x ],0)) st[yy + 1, xx    ] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 下
-                    if (x != 0         && Judge(broken,brark[y    , x - 1],0)) st[yy    , xx - 1] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 左
-                    if (x != MAX_X - 1 && Judge(broken,brark[y    , x + 1],0)) st[yy    , xx + 1] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 右
+                    block = blocks[y, x];
+                    if (y != 0         && Judge(block,blocks[y - 1, x ],0)) st[yy - 1, xx    ] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 上
+                    if (y != MAX_Y - 1 && Judge(block,blocks[y + 1, x ],0)) st[yy + 1, xx    ] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 下
+                    if (x != 0         && Judge(block,blocks[y    , x - 1],0)) st[yy    , xx - 1] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 左
+                    if (x != MAX_X - 1 && Judge(block,blocks[y    , x + 1],0)) st[yy    , xx + 1] = (mt.myNext() & 1) == 1 ? 1 : 2;    // 右
                 }
             }
             return;
@@ -1626,9 +1621,9 @@ namespace MZviewer003
         public void Numbering(int[,] stg,int mode)
         {
             int x;
-            int y,zu,no,rakugakicount = 0;
+            int y,zu,no,grpCount = 0;
             bool sw;
-            List<int> fine = new List<int>();
+            List<int> lastVals = new List<int>();
             for (y = 0; y < MAX_Y; y++)
             {
                 for (x = 0; x < MAX_X; x++)
@@ -1643,7 +1638,7 @@ namespace MZviewer003
                 sw = true;
                 // Each group's numbering starts at a fresh multiple of MAX_SZ plus 1. Group 0
                 // starts at 1, group 1 at 401 and so on, so value / MAX_SZ is the group id.
-                no = rakugakicount * MAX_SZ + 1;
+                no = grpCount * MAX_SZ + 1;
                 for (y = 0; y < MAX_Y; y++)
                 {
                     for (x = 0; x < MAX_X; x++)
@@ -1652,11 +1647,11 @@ namespace MZviewer003
                         {
                             stg[y * 2 + 1, x * 2 + 1] = no;
                             sw = false;
-                            goto gamugamu;
+                            goto EXITFOR;
                         }
                     }
                 }
-                gamugamu:
+                EXITFOR:
                 if (sw) break;
                 while (true)
                 {
@@ -1689,27 +1684,27 @@ namespace MZviewer003
                 }
                 // no is now the value of the group's last wave, the farthest cells. mode 2 uses it
                 // to find a far cell.
-                fine.Add(no);
-                rakugakicount++;
+                lastVals.Add(no);
+                grpCount++;
             }
             // mode 2 numbers every group a second time, starting from one of its farthest cells.
             // Starting from an extreme makes start and end in GRPInfo lie far apart.
             if (mode != 2) return;
             List<System.Drawing.Point> groups = new List<System.Drawing.Point>();
-            foreach (var hip in fine)
+            foreach (var last in lastVals)
             {
                 for (y = 0; y < MAX_Y; y++)
                 {
                     for (x = 0; x < MAX_X; x++)
                     {
-                        if (stg[y * 2 + 1, x * 2 + 1] == hip)
+                        if (stg[y * 2 + 1, x * 2 + 1] == last)
                         {
                             groups.Add(new System.Drawing.Point(x, y));
-                            goto bananabanana;
+                            goto NEXTGROUP;
                         }
                     }
                 }
-                bananabanana:
+                NEXTGROUP:
                 { ;}
             }
             for (y = 0; y < MAX_Y; y++)
@@ -1719,10 +1714,10 @@ namespace MZviewer003
                     stg[y * 2 + 1, x * 2 + 1] = 0;
                 }
             }
-            rakugakicount = 0;
+            grpCount = 0;
             foreach (var q in groups)
             {
-                stg[q.Y * 2 + 1, q.X * 2 + 1] = no = rakugakicount * MAX_SZ + 1;
+                stg[q.Y * 2 + 1, q.X * 2 + 1] = no = grpCount * MAX_SZ + 1;
                 while (true)
                 {
                     zu = 0;
@@ -1742,7 +1737,7 @@ namespace MZviewer003
                     if (zu == 0) break;
                     no++;
                 }
-                rakugakicount++;
+                grpCount++;
             }
         }
         
@@ -1753,16 +1748,16 @@ namespace MZviewer003
         /// </summary>
         public System.Drawing.Point BossPoint(int _lv)
         {
-            int[] bp1 = { 0, 3, 1, 3, 1, 2, 0, 2, 1, 3, 2, 1, 0, 3, 0, 2 };
-            int[] bp2 = { 0, 2, 3, 3, 0, 2, 1, 0, 2, 1, 3, 1, 3, 0, 2, 1 };
-            int fax, smar;
-            int x = _lv & 15;
-            int y = _lv >> 4;
-            fax = bp1[x] * 5 + y % 5;
-            smar = bp2[x] * 5 + (y / 5) % 5;
-            fax %= MAX_X;
-            smar %= MAX_Y;
-            return new System.Drawing.Point(fax, smar);
+            int[] bx = { 0, 3, 1, 3, 1, 2, 0, 2, 1, 3, 2, 1, 0, 3, 0, 2 };
+            int[] by = { 0, 2, 3, 3, 0, 2, 1, 0, 2, 1, 3, 1, 3, 0, 2, 1 };
+            int x, y;
+            int idx = _lv & 15;
+            int ofs = _lv >> 4;
+            x = bx[idx] * 5 + ofs % 5;
+            y = by[idx] * 5 + (ofs / 5) % 5;
+            x %= MAX_X;
+            y %= MAX_Y;
+            return new System.Drawing.Point(x, y);
         }
 
         /// <summary>
@@ -1772,32 +1767,32 @@ namespace MZviewer003
         /// </summary>
         public void MakeGateKeeper(int[,] _st, System.Drawing.Point bp)
         {
-            List<int> tyairo = new List<int>();
-            if (bp.Y < MAX_Y - 4) tyairo.Add(0);    // 0->下
-            if (bp.Y > 4) tyairo.Add(1);            // 1->上
-            if (bp.X < MAX_X - 4) tyairo.Add(2);    // 2->右
-            if (bp.X > 4) tyairo.Add(3);            // 3->左
+            List<int> dirs = new List<int>();
+            if (bp.Y < MAX_Y - 4) dirs.Add(0);    // 0->下
+            if (bp.Y > 4) dirs.Add(1);            // 1->上
+            if (bp.X < MAX_X - 4) dirs.Add(2);    // 2->右
+            if (bp.X > 4) dirs.Add(3);            // 3->左
             int y = bp.Y * 2 + 1, x = bp.X * 2 + 1;
             MersenneTwisterRandom.MersenneTwister mt = new MersenneTwisterRandom.MersenneTwister(_st[0, 0]);
             // Seeded from [0,0] like every other helper, so the direction is the same for the same
             // level.
-            int n = tyairo[mt.myNext() % tyairo.Count()], num, num2;
-            num = 0; num2 = 0;
-            switch (n)
+            int dir = dirs[mt.myNext() % dirs.Count()], dx, dy;
+            dx = 0; dy = 0;
+            switch (dir)
             {
-                case 0: num = 0; num2 = 1; break; // 下
-                case 1: num = 0; num2 = -1; break; // 上
-                case 2: num = 1; num2 = 0; break; // 右
-                case 3: num = -1; num2 = 0; break; // 左
+                case 0: dx = 0; dy = 1; break; // 下
+                case 1: dx = 0; dy = -1; break; // 上
+                case 2: dx = 1; dy = 0; break; // 右
+                case 3: dx = -1; dy = 0; break; // 左
             }
             _st[y - 1, x] = 1;
             _st[y + 1, x] = 1;
             _st[y, x + 1] = 1;
             _st[y, x - 1] = 1;
-            _st[y + num2, x + num] = 2;
-            y += num2 * 2;
-            x += num * 2;
-            if (num == 0)
+            _st[y + dy, x + dx] = 2;
+            y += dy * 2;
+            x += dx * 2;
+            if (dx == 0)
             {
                 _st[y, x + 1] = 1;
                 _st[y, x - 1] = 1;
@@ -1807,10 +1802,10 @@ namespace MZviewer003
                 _st[y + 1, x] = 1;
                 _st[y - 1, x] = 1;
             }
-            _st[y + num2, x + num] = 2;
-            y += num2 * 2;
-            x += num * 2;
-            if (num == 0)
+            _st[y + dy, x + dx] = 2;
+            y += dy * 2;
+            x += dx * 2;
+            if (dx == 0)
             {
                 _st[y, x + 1] = 1;
                 _st[y, x - 1] = 1;
@@ -1820,10 +1815,10 @@ namespace MZviewer003
                 _st[y + 1, x] = 1;
                 _st[y - 1, x] = 1;
             }
-            _st[y + num2, x + num] = 2;
-            y += num2 * 2;
-            x += num * 2;
-            if (num == 0)
+            _st[y + dy, x + dx] = 2;
+            y += dy * 2;
+            x += dx * 2;
+            if (dx == 0)
             {
                 _st[y, x + 1] = 1;
                 _st[y, x - 1] = 1;
@@ -1842,7 +1837,7 @@ namespace MZviewer003
         /// </summary>
         public int[,] make1st(int _lv)
         {
-            int x, y, xx, yy, rd, rd2;
+            int x, y, h, w, px, py;
             int[,] st = new int[MAX_Y * 2 + 1, MAX_X * 2 + 1];
             st[0, 0] = _lv;
 
@@ -1879,18 +1874,17 @@ namespace MZviewer003
                     break;
                 default:
                     st = mode1(_lv);
-                    yy = 7 + mt.myNext() % 5;
-                    xx = 7 + mt.myNext() % 5;
-                    // yy and xx are 7..11, so these caps only matter if the grid shrinks. Both
-                    // lines compare against the opposite axis, which only holds while the grid is
-                    // square.
-                    if (yy >= MAX_X) yy = MAX_X - 2;
-                    if (xx >= MAX_Y) xx = MAX_Y - 2;
-                    if ((xx!=0)&&(yy!=0))
+                    w = 7 + mt.myNext() % 5;
+                    h = 7 + mt.myNext() % 5;
+                    // w and h are 7..11, so these caps only matter if the grid shrinks. py is taken
+                    // modulo MAX_X, which only holds while the grid is square.
+                    if (w >= MAX_X) w = MAX_X - 2;
+                    if (h >= MAX_Y) h = MAX_Y - 2;
+                    if ((h!=0)&&(w!=0))
                     {
-                        rd = mt.myNext() % ((MAX_X) - yy);
-                        rd2 = mt.myNext() % ((MAX_X) - xx);
-                        makeRooms(st, new System.Drawing.Rectangle(rd, rd2, yy, xx));
+                        px = mt.myNext() % ((MAX_X) - w);
+                        py = mt.myNext() % ((MAX_X) - h);
+                        makeRooms(st, new System.Drawing.Rectangle(px, py, w, h));
                     }
                     if (_lv >= 15) RandomOneRoom(st, MAX_X + MAX_Y);
                     else RandomOneRoom(st, 1 + _lv);
@@ -1900,16 +1894,16 @@ namespace MZviewer003
             {
                 if ((mt.myNext() & 1) == 1)
                 {
-                    yy = 7 + mt.myNext() % 5;
-                    if (yy >= MAX_X) yy = MAX_X - 2;
-                    rd = mt.myNext() % ((MAX_X) - yy);
-                    rd2 = mt.myNext() % ((MAX_X) - yy);
-                    Uzumaki(st, mt.myNext()%8, new System.Drawing.Rectangle(rd, rd2, yy, yy), 0);
-                    // Only spirals larger than 10x10 get a maze in their lower-right part. With yy
+                    w = 7 + mt.myNext() % 5;
+                    if (w >= MAX_X) w = MAX_X - 2;
+                    px = mt.myNext() % ((MAX_X) - w);
+                    py = mt.myNext() % ((MAX_X) - w);
+                    Uzumaki(st, mt.myNext()%8, new System.Drawing.Rectangle(px, py, w, w), 0);
+                    // Only spirals larger than 10x10 get a maze in their lower-right part. With w
                     // at most 11, that part is just 5 or 6 cells wide.
-                    if (yy * yy > 100)
+                    if (w * w > 100)
                     {
-                        makeMaze(st, new System.Drawing.Rectangle(rd + 5, rd2 + 5, yy - 5, yy - 5));
+                        makeMaze(st, new System.Drawing.Rectangle(px + 5, py + 5, w - 5, w - 5));
                     }
                 }
             }
@@ -1917,40 +1911,40 @@ namespace MZviewer003
             {
                 if ((mt.myNext()&1) == 1)
                 {
-                    yy = 3 + mt.myNext() % 3;
-                    rd = mt.myNext() % ((MAX_X) - yy);
-                    rd2 = mt.myNext() % ((MAX_X) - yy);
-                    Uzumaki(st, mt.myNext() % 8, new System.Drawing.Rectangle(rd, rd2, yy, yy), 1);
+                    w = 3 + mt.myNext() % 3;
+                    px = mt.myNext() % ((MAX_X) - w);
+                    py = mt.myNext() % ((MAX_X) - w);
+                    Uzumaki(st, mt.myNext() % 8, new System.Drawing.Rectangle(px, py, w, w), 1);
                 }
             }
             if (_lv >= 200)
             {
                 if ((mt.myNext()&1) == 1)
                 {
-                    yy = 3 + mt.myNext()%2 * 2;
-                    rd = mt.myNext() % ((MAX_X) - yy);
-                    rd2 = mt.myNext() % ((MAX_X) - yy);
-                    Ring(st, new System.Drawing.Rectangle(rd, rd2, yy, yy));
+                    w = 3 + mt.myNext()%2 * 2;
+                    px = mt.myNext() % ((MAX_X) - w);
+                    py = mt.myNext() % ((MAX_X) - w);
+                    Ring(st, new System.Drawing.Rectangle(px, py, w, w));
                 }
             }
             if (_lv >= 400)
             {
                 if ((mt.myNext()&1) == 1)
                 {
-                    yy =3;
-                    rd = mt.myNext() % ((MAX_X) - yy);
-                    rd2 = mt.myNext() % ((MAX_X) - yy);
-                    Uzumaki(st, mt.myNext() % 8, new System.Drawing.Rectangle(rd, rd2, yy, yy), 1);
+                    w =3;
+                    px = mt.myNext() % ((MAX_X) - w);
+                    py = mt.myNext() % ((MAX_X) - w);
+                    Uzumaki(st, mt.myNext() % 8, new System.Drawing.Rectangle(px, py, w, w), 1);
                 }
             }
             if (_lv >= 500)
             {
                 if ((mt.myNext()&1) == 1)
                 {
-                    yy = 3;
-                    rd = mt.myNext() % ((MAX_X) - yy);
-                    rd2 = mt.myNext() % ((MAX_X) - yy);
-                    Ring(st, new System.Drawing.Rectangle(rd, rd2, yy, yy));
+                    w = 3;
+                    px = mt.myNext() % ((MAX_X) - w);
+                    py = mt.myNext() % ((MAX_X) - w);
+                    Ring(st, new System.Drawing.Rectangle(px, py, w, w));
                 }
             }
 
@@ -2017,44 +2011,44 @@ namespace MZviewer003
         public void DeleteDoor(int[,] stg)
         {
             this.Numbering(stg, 0);
-            int x, xx;
+            int x, y;
             Dictionary<System.Drawing.Point, int> doors;
             doors = new Dictionary<System.Drawing.Point, int>();
-            System.Drawing.Point kaidan;
-            for (xx = 0; xx < MAX_Y; xx++)
+            System.Drawing.Point pair;
+            for (y = 0; y < MAX_Y; y++)
             {
                 for (x = 0; x < MAX_X; x++)
                 {
                     int n1;
                     int n2;
-                    if (stg[xx * 2 + 1 - 1, x * 2 + 1] == 2)    // ドア
+                    if (stg[y * 2 + 1 - 1, x * 2 + 1] == 2)    // ドア
                     {
-                        n1 = Math.Min(stg[xx * 2 + 1, x * 2 + 1] / MAX_SZ, stg[xx * 2 + 1 - 2, x * 2 + 1] / MAX_SZ);    // 上
-                        n2 = Math.Max(stg[xx * 2 + 1, x * 2 + 1] / MAX_SZ, stg[xx * 2 + 1 - 2, x * 2 + 1] / MAX_SZ);
+                        n1 = Math.Min(stg[y * 2 + 1, x * 2 + 1] / MAX_SZ, stg[y * 2 + 1 - 2, x * 2 + 1] / MAX_SZ);    // 上
+                        n2 = Math.Max(stg[y * 2 + 1, x * 2 + 1] / MAX_SZ, stg[y * 2 + 1 - 2, x * 2 + 1] / MAX_SZ);
                         // Point is used here as an unordered pair key (smaller group, larger
                         // group), not as a position.
-                        kaidan = new System.Drawing.Point(n1, n2);
-                        if (!doors.ContainsKey(kaidan))
+                        pair = new System.Drawing.Point(n1, n2);
+                        if (!doors.ContainsKey(pair))
                         {
-                            doors.Add(kaidan, 0);
+                            doors.Add(pair, 0);
                         }
                         else
                         {
-                            stg[xx * 2 + 1 - 1, x * 2 + 1] = 1;
+                            stg[y * 2 + 1 - 1, x * 2 + 1] = 1;
                         }
                     }
-                    if (stg[xx * 2 + 1, x * 2 + 1 - 1] == 2)    // ドア
+                    if (stg[y * 2 + 1, x * 2 + 1 - 1] == 2)    // ドア
                     {
-                        n1 = Math.Min(stg[xx * 2 + 1, x * 2 + 1] / MAX_SZ, stg[xx * 2 + 1, x * 2 + 1 - 2] / MAX_SZ);    // 左
-                        n2 = Math.Max(stg[xx * 2 + 1, x * 2 + 1] / MAX_SZ, stg[xx * 2 + 1, x * 2 + 1 - 2] / MAX_SZ);
-                        kaidan = new System.Drawing.Point(n1, n2);
-                        if (!doors.ContainsKey(kaidan))
+                        n1 = Math.Min(stg[y * 2 + 1, x * 2 + 1] / MAX_SZ, stg[y * 2 + 1, x * 2 + 1 - 2] / MAX_SZ);    // 左
+                        n2 = Math.Max(stg[y * 2 + 1, x * 2 + 1] / MAX_SZ, stg[y * 2 + 1, x * 2 + 1 - 2] / MAX_SZ);
+                        pair = new System.Drawing.Point(n1, n2);
+                        if (!doors.ContainsKey(pair))
                         {
-                            doors.Add(kaidan, 0);
+                            doors.Add(pair, 0);
                         }
                         else
                         {
-                            stg[xx * 2 + 1, x * 2 + 1 - 1] = 1;
+                            stg[y * 2 + 1, x * 2 + 1 - 1] = 1;
                         }
                     }
                 }
