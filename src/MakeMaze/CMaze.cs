@@ -114,15 +114,15 @@ namespace MakeMaze
 			MersenneTwisterRandom.MersenneTwister rd = new MersenneTwisterRandom.MersenneTwister(labyrinth[0][0,0]);
 			Point[] ppbp = new Point[5];
 			Point[] bp = new Point[5];
-			int ll = start_lv ;
+			int lv = start_lv ;
 			for(int i=0 ;i<labyrinth.Count ;i++){
-				bp[i] = BossPoint(ll);
+				bp[i] = BossPoint(lv);
 				bp[i].X = bp[i].X*2+1;
 				bp[i].Y = bp[i].Y*2+1;
-				ppbp[i] = BossPoint(ll-1);
+				ppbp[i] = BossPoint(lv-1);
 				ppbp[i].X = ppbp[i].X*2+1;
 				ppbp[i].Y = ppbp[i].Y*2+1;
-				ll++;
+				lv++;
 			}
 
 
@@ -217,7 +217,7 @@ namespace MakeMaze
 						}
 					}
 				}
-				ll++;
+				lv++;
 			}
 
 
@@ -246,10 +246,9 @@ namespace MakeMaze
 				if(bp[lvc].Y != MAX_Y*2-1){
 					bossDoors.Add(new Point(bp[lvc].X,bp[lvc].Y+1));
 				}
-				myLoop = rd.myNext() % bossDoors.Count ;
-				labyrinth[lvc][bossDoors[myLoop].Y,bossDoors[myLoop].X]=2;
+				int pick = rd.myNext() % bossDoors.Count ;
+				labyrinth[lvc][bossDoors[pick].Y,bossDoors[pick].X]=2;
 			}
-			myLoop =0;
 			while(true){
 				MakeGroupInfo();
 				// Stops once there is one group per floor, meaning every floor is fully connected,
@@ -272,7 +271,7 @@ namespace MakeMaze
 							}
 						}
 					}
-					ll++;
+					lv++;
 				}
 			}
 		}
