@@ -69,8 +69,8 @@ public class MazeTests
         //0 行目の x=1..19 がグループ1、残りはグループ0。グループ0から見てグループ1は上にしかない
         int[,] st = new int[41, 41];
         for (int x = 1; x < 20; x++) st[1, x * 2 + 1] = 400;
-        Dictionary<int, int> zz = new Dictionary<int, int> { { 0, 1 } };
-        Assert.Equal(1, new CMaze().ConnectRoom(st, zz, 0));
+        Dictionary<int, int> reached = new Dictionary<int, int> { { 0, 1 } };
+        Assert.Equal(1, new CMaze().ConnectRoom(st, reached, 0));
         Assert.Equal(2, st[2, 3]);
     }
 
